@@ -27,9 +27,9 @@ internal sealed class FeedbackClient : IDisposable
     internal const int MaxImages = 6;
     internal const long MaxImageBytes = 8388608;
     internal const long MaxImagesBytes = 20971520;
-    internal const string ServerUrl = "http://203.0.113.10:8085";
-    internal const string Endpoint = ServerUrl + "/api/v1/mods/bloodlust/feedback";
-    internal const string PageUrl = ServerUrl + "/mods/bloodlust";
+    internal static string ServerUrl => Environment.GetEnvironmentVariable("BLOODLUST_FEEDBACK_URL") is { Length: > 0 } url ? url.TrimEnd('/') : "http://203.0.113.10:8085";
+    internal static string Endpoint => ServerUrl + "/api/v1/mods/bloodlust/feedback";
+    internal static string PageUrl => ServerUrl + "/mods/bloodlust";
     private readonly HttpClient _http;
 
     public FeedbackClient(HttpClient http) { _http = http; }

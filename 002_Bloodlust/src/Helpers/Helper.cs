@@ -72,7 +72,7 @@ namespace BloodLust.helpers
         /// Requires an applicable hero; with HeroBuffOnlyPlayerTeam set, the hero must also be on
         /// the player team.
         /// </summary>
-        public static bool IsApplicableHeroForBuff(Agent agent)
+        public static bool IsApplicableHeroForBuff(this Agent agent)
         {
             if (!IsApplicableHero(agent))
                 return false;
@@ -141,7 +141,7 @@ namespace BloodLust.helpers
             return (hero != null) && (gameHero != null) && (hero == gameHero);
         }
 
-        public static bool IsPlayer(Agent agent) => agent?.IsPlayerUnit == true;
+        public static bool IsPlayer(this Agent agent) => agent?.IsPlayerUnit == true;
 
         public static bool IsPlayerClanCompanion(Hero hero)
         {
@@ -175,7 +175,7 @@ namespace BloodLust.helpers
             return (hero?.MapFaction != null && mapFaction != null) && (mapFaction.IsAtWarWith(hero.MapFaction));
         }
 
-        public static bool IsHero(Agent agent) => agent?.IsHero == true;
+        public static bool IsHero(this Agent agent) => agent?.IsHero == true;
 
         public static bool IsHero(Hero hero) => hero != null;
 
@@ -189,7 +189,7 @@ namespace BloodLust.helpers
         /// Returns null for any agent that is not a hero, even if its character object carries a
         /// hero.
         /// </summary>
-        public static Hero GetHero(Agent agent) => (agent?.Character == null || !agent.IsHero) ? null : (agent.Character as CharacterObject)?.HeroObject;
+        public static Hero GetHero(this Agent agent) => (agent?.Character == null || !agent.IsHero) ? null : (agent.Character as CharacterObject)?.HeroObject;
         public static Hero GetHero(BasicCharacterObject characterObject) => (characterObject as CharacterObject)?.HeroObject;
         public static bool IsEnemy(Hero hero)
         {

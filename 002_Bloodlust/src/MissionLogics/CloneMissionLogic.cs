@@ -147,9 +147,9 @@ namespace BloodLust.MissionLogics
             // soldier clones), not the method the clone was spawned with.
             if (Helper.CloneMethodsDropdown.SelectedIndex == 1)
             {
-                MissionHelper.AddKillCount(hero2, 1, killByArrow: Helper.KillByArrow(killingBlow) ? 1 : 0,
-                    killByCrossbow: Helper.KillByCrossbow(killingBlow) ? 1 : 0, killByThrowing: Helper.KillByThrowing(killingBlow) ? 1 : 0,
-                    killByMount: Helper.KillByMount(affectorAgent, killingBlow) ? 1 : 0);
+                MissionHelper.AddKillCount(hero2, 1, arrowCount: Helper.KillByArrow(killingBlow) ? 1 : 0,
+                    boltCount: Helper.KillByCrossbow(killingBlow) ? 1 : 0, throwingCount: Helper.KillByThrowing(killingBlow) ? 1 : 0,
+                    mountKillAmount: Helper.KillByMount(affectorAgent, killingBlow) ? 1 : 0);
             }
         }
 

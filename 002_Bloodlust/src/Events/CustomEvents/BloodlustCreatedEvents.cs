@@ -1,7 +1,5 @@
-using BloodLust.caches;
 using BloodLust.helpers;
 using BloodLust.mcm;
-using BloodLust.stances.stancesimpl;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.Core;
 using TaleWorlds.Core.ImageIdentifiers;

@@ -2,12 +2,12 @@ using BloodLust.constants;
 using BloodLust.helpers;
 using MCM.Abstractions.FluentBuilder;
 using MCM.Abstractions.FluentBuilder.Models;
-using MCM.Abstractions.Settings.Base.Global;
+using MCM.Abstractions.Base.Global;
 using MCM.Common;
 
 namespace BloodLust.mcm.menu
 {
-    public static class BloodlustSettingMenu
+    public static partial class BloodlustSettingMenu
     {
         public static void AddDefaultSetting(ISettingsBuilder builder)
         {

@@ -37,10 +37,10 @@ namespace BloodLust.mcm.menu
                             100,
                             new ProxyRef<int>(() => BloodLustSettings.Instance.EquipmentProbability,
                                 o => BloodLustSettings.Instance.EquipmentProbability = o),
-                            integerBuilder => (integerBuilder
+                            integerBuilder => integerBuilder
                                 .SetHintText(ConfigTextConstants.TipAllHero)
                                 .SetOrder(orderIndex++)
-                                .SetRequireRestart(false)))
+                                .SetRequireRestart(false))
                         .AddText(
                             "equipmentExclude",
                             ConfigTextConstants.EquipmentExclude,
@@ -48,44 +48,44 @@ namespace BloodLust.mcm.menu
                                     BloodLust.helpers.Helper.DefaultString(BloodLustSettings.Instance.EquipmentExclude,
                                         ConfigTextConstants.DefaultEquipmentExclude),
                                 o => BloodLustSettings.Instance.EquipmentExclude = o),
-                        integerBuilder => (integerBuilder
+                        integerBuilder => integerBuilder
                             .SetHintText(ConfigTextConstants.TipAllHero)
                             .SetOrder(orderIndex++)
-                            .SetRequireRestart(false)))
+                            .SetRequireRestart(false))
                     .AddBool(
                             "equipmentMount",
                             ConfigTextConstants.EquipmentMount,
                             new ProxyRef<bool>(() => BloodLustSettings.Instance.EquipmentHorse,
                                 o => BloodLustSettings.Instance.EquipmentHorse = o),
-                            integerBuilder => (integerBuilder
+                            integerBuilder => integerBuilder
                                 .SetHintText(ConfigTextConstants.TipAllHero)
                                 .SetOrder(orderIndex++)
-                                .SetRequireRestart(false)))
+                                .SetRequireRestart(false))
                         .AddBool(
                             "equipmentThrowingByEmpty",
                             ConfigTextConstants.EquipmentThrowing,
                             new ProxyRef<bool>(() => BloodLustSettings.Instance.EquipmentThrowingByEmpty,
                                 o => BloodLustSettings.Instance.EquipmentThrowingByEmpty = o),
-                            integerBuilder => (integerBuilder
+                            integerBuilder => integerBuilder
                                 .SetHintText(ConfigTextConstants.TipAllHero)
                                 .SetOrder(orderIndex++)
-                                .SetRequireRestart(false)))
+                                .SetRequireRestart(false))
                         .AddBool(
                             "onlyAddItem",
                             ConfigTextConstants.OnlyAddItem,
                             new ProxyRef<bool>(() => BloodLustSettings.Instance.OnlyAddItem,
                                 o => BloodLustSettings.Instance.OnlyAddItem = o),
-                            integerBuilder => (integerBuilder
+                            integerBuilder => integerBuilder
                                 .SetHintText(ConfigTextConstants.TipAllHero)
                                 .SetOrder(orderIndex++)
-                                .SetRequireRestart(false)))
+                                .SetRequireRestart(false))
                         .AddToggle(
                             "equipmentEnable",
                             ConfigTextConstants.EnableOrCloseText,
                             new ProxyRef<bool>(() => BloodLustSettings.Instance.EnableEquipment,
                                 o => BloodLustSettings.Instance.EnableEquipment = o),
-                            boolBuilder => (boolBuilder
-                                .SetRequireRestart(false)))
+                            boolBuilder => boolBuilder
+                                .SetRequireRestart(false))
                         .SetGroupOrder(_groupIndex++);
                 });
         }
@@ -146,10 +146,10 @@ namespace BloodLust.mcm.menu
                             ConfigTextConstants.HeroDeadChange,
                             new ProxyRef<bool>(() =>  BloodLustSettings.Instance.EnableDeadChange,
                                 o => BloodLustSettings.Instance.EnableDeadChange = o),
-                            integerBuilder => (integerBuilder
+                            integerBuilder => integerBuilder
                                 .SetHintText(ConfigTextConstants.TipAllHero)
                                 .SetOrder(orderIndex++)
-                                .SetRequireRestart(false)))
+                                .SetRequireRestart(false))
                         .AddBool(
                             "enableSwitchToSoldier",
                             SwitchTextConstants.SwitchSoldierName.ToString(),
@@ -165,8 +165,8 @@ namespace BloodLust.mcm.menu
                                 "",
                                 new ProxyRef<bool>(() => BloodLustSettings.Instance.EnableHeroChange,
                                     o => BloodLustSettings.Instance.EnableHeroChange = o),
-                                boolBuilder => (boolBuilder
-                                    .SetRequireRestart(false))
+                                boolBuilder => boolBuilder
+                                    .SetRequireRestart(false)
                             )
                         .SetGroupOrder(_groupIndex++);
                 });
@@ -209,8 +209,8 @@ namespace BloodLust.mcm.menu
                             ConfigTextConstants.EnableOrCloseText,
                             new ProxyRef<bool>(() => BloodLustSettings.Instance.EnableEnemyHeroDead,
                                 o => BloodLustSettings.Instance.EnableEnemyHeroDead = o),
-                            boolBuilder => (boolBuilder
-                                .SetRequireRestart(false))
+                            boolBuilder => boolBuilder
+                                .SetRequireRestart(false)
                         )
                         .AddFloatingInteger(
                             "heroDeadRateLimit",

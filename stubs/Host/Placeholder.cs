@@ -1,0 +1,1 @@
+namespace StandIn { internal static class Placeholder {} }

@@ -1,0 +1,96 @@
+// Stand-in for the game host's part of starting a module: reads the module's SubModule.xml, loads
+// its DLL and the class it names, runs the lifecycle in the host's order and builds a small world.
+using System;
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using TaleWorlds.CampaignSystem;
+using TaleWorlds.CampaignSystem.Party;
+using TaleWorlds.CampaignSystem.Settlements;
+using TaleWorlds.Core;
+using TaleWorlds.Library.CommandLineFunctionality;
+using TaleWorlds.Localization;
+using TaleWorlds.MountAndBlade;
+
+namespace Bloodlust.Launcher
+{
+    public sealed class ModuleLauncher
+    {
+        public const string ModuleId = "Bloodlust";
+
+        private static MBSubModuleBase _subModule;
+
+        public MBSubModuleBase SubModule => _subModule;
+
+        public Game Game { get; private set; }
+
+        public Campaign Campaign { get; private set; }
+
+        public CampaignGameStarter Starter { get; private set; }
+
+        public Town Town { get; private set; }
+
+        // The host loads a module once per process: the first call loads it and runs its
+        // load-time steps; every call starts a new campaign on it.
+        public static ModuleLauncher StartCampaign(bool cheats = false)
+        {
+            if (_subModule == null)
+            {
+                _subModule = LoadModule();
+                Call("OnSubModuleLoad");
+                Call("OnBeforeInitialModuleScreenSetAsRoot");
+            }
+
+            CampaignCheats.CheatModeEnabled = cheats;
+            var launcher = new ModuleLauncher();
+            launcher.Campaign = new Campaign();
+            launcher.Game = new Game(launcher.Campaign);
+            launcher.Starter = new CampaignGameStarter();
+            launcher.Game.Starter = launcher.Starter;
+            Call("OnGameStart", launcher.Game, launcher.Starter);
+            launcher.BuildWorld();
+            _subModule.OnNewGameCreated(launcher.Game, launcher.Starter);
+            CampaignEventDispatcher.Instance.OnSessionLaunched(launcher.Starter);
+            return launcher;
+        }
+
+        // Runs one console line, as the host's developer console does, and returns its answer.
+        public string RunCommand(string line) => CommandLineFunctionality.CallFunction(line);
+
+        public void Tick(float dt) => Call("OnApplicationTick", dt);
+
+        private static MBSubModuleBase LoadModule()
+        {
+            string moduleFolder = Path.Combine(AppContext.BaseDirectory, "Modules", ModuleId);
+            var descriptor = new XmlDocument();
+            descriptor.Load(Path.Combine(moduleFolder, "SubModule.xml"));
+            XmlNode subModule = descriptor.SelectSingleNode("/Module/SubModules/SubModule");
+            string dllName = subModule.SelectSingleNode("DLLName/@value").Value;
+            string className = subModule.SelectSingleNode("SubModuleClassType/@value").Value;
+            Assembly assembly = Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, dllName));
+            return (MBSubModuleBase)Activator.CreateInstance(assembly.GetType(className, true));
+        }
+
+        private static void Call(string method, params object[] arguments)
+        {
+            typeof(MBSubModuleBase).GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Invoke(_subModule, arguments);
+        }
+
+        // The main hero with a clan and a party, in a town of the clan's.
+        private void BuildWorld()
+        {
+            var clan = new Clan("player_faction", new TextObject("Player Clan")) { Tier = 1 };
+            var hero = new Hero("main_hero", new TextObject("Player")) { Clan = clan, Gold = 1000 };
+            clan.Leader = hero;
+            Hero.MainHero = hero;
+            Clan.PlayerClan = clan;
+            var party = new MobileParty("main_party", new TextObject("Player Party")) { LeaderHero = hero, ActualClan = clan };
+            MobileParty.MainParty = party;
+            hero.PartyBelongedTo = party;
+            party.MemberRoster.AddToCounts(hero.CharacterObject, 1);
+            var settlement = new Settlement("town_1", new TextObject("Town")) { OwnerClan = clan };
+            Town = new Town(settlement);
+        }
+    }
+}
