@@ -11,6 +11,8 @@ using TaleWorlds.Core;
 using TaleWorlds.Library.CommandLineFunctionality;
 using TaleWorlds.Localization;
 using TaleWorlds.MountAndBlade;
+using TaleWorlds.MountAndBlade.View.Screens;
+using TaleWorlds.ScreenSystem;
 
 namespace Bloodlust.Launcher
 {
@@ -49,6 +51,11 @@ namespace Bloodlust.Launcher
             launcher.Game.Starter = launcher.Starter;
             Call("OnGameStart", launcher.Game, launcher.Starter);
             launcher.BuildWorld();
+            while (ScreenManager.TopScreen != null)
+            {
+                ScreenManager.PopScreen();
+            }
+            ScreenManager.PushScreen(new ScreenBase());
             _subModule.OnNewGameCreated(launcher.Game, launcher.Starter);
             CampaignEventDispatcher.Instance.OnSessionLaunched(launcher.Starter);
             return launcher;
@@ -58,6 +65,19 @@ namespace Bloodlust.Launcher
         public string RunCommand(string line) => CommandLineFunctionality.CallFunction(line);
 
         public void Tick(float dt) => Call("OnApplicationTick", dt);
+
+        // A mission as the host opens one: the module adds its behaviours, the mission screen is
+        // pushed with the mission's views, then the mission initialises.
+        public Mission StartMission(MissionMode mode = MissionMode.Battle, Mission.MissionCombatType combatType = Mission.MissionCombatType.Combat)
+        {
+            var mission = new Mission("scene", mode, combatType) { IsFieldBattle = mode == MissionMode.Battle };
+            _subModule.OnMissionBehaviorInitialize(mission);
+            var screen = new MissionScreen(mission);
+            ScreenManager.PushScreen(screen);
+            screen.OpenMissionViews();
+            mission.Initialize();
+            return mission;
+        }
 
         private static MBSubModuleBase LoadModule()
         {
@@ -84,6 +104,7 @@ namespace Bloodlust.Launcher
             var hero = new Hero("main_hero", new TextObject("Player")) { Clan = clan, Gold = 1000 };
             clan.Leader = hero;
             Hero.MainHero = hero;
+            Game.PlayerTroop = hero.CharacterObject;
             Clan.PlayerClan = clan;
             var party = new MobileParty("main_party", new TextObject("Player Party")) { LeaderHero = hero, ActualClan = clan };
             MobileParty.MainParty = party;

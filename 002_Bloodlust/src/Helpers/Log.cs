@@ -41,7 +41,7 @@ public static class Log
 
     public static void ErrorMessage(TextObject message)
     {
-        CommonMessage(message.ToString());
+        ErrorMessage(message.ToString());
     }
 
     public static void StartMessage(TextObject message)

@@ -216,7 +216,7 @@ namespace BloodLust.models
             return _previousModel.FindAppropriateInitialShipsForMobileParty(party, partyTemplate);
         }
 
-        public override int MinimumNumberOfVillagersAtVillagerParty { get; }
+        public override int MinimumNumberOfVillagersAtVillagerParty => _previousModel.MinimumNumberOfVillagersAtVillagerParty;
 
         public override int GetAssumedPartySizeForLordParty(Hero leaderHero, IFaction partyMapFaction, Clan actualClan)
         {

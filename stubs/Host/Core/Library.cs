@@ -404,7 +404,15 @@ namespace TaleWorlds.Library
             }
 
             Messages.Add(message);
-            Console.WriteLine(message.Information);
+            if (Console.IsOutputRedirected)
+            {
+                Console.WriteLine(message.Information);
+                return;
+            }
+
+            // The message in its colour, as the host shows it.
+            Color c = message.Color;
+            Console.WriteLine($"\u001b[38;2;{(int)(c.Red * 255)};{(int)(c.Green * 255)};{(int)(c.Blue * 255)}m{message.Information}\u001b[0m");
         }
 
         public static void ShowInquiry(InquiryData data, bool pauseGameActiveState = false, bool prioritize = false)
