@@ -38,6 +38,13 @@ namespace Bloodlust.Launcher
         {
             if (_subModule == null)
             {
+                // The feedback server that can be had here is its replacement on this machine
+                // (stubs/FeedbackServer, default port), never the address the mod names.
+                if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("BLOODLUST_FEEDBACK_URL")))
+                {
+                    Environment.SetEnvironmentVariable("BLOODLUST_FEEDBACK_URL", "http://127.0.0.1:5077");
+                }
+
                 _subModule = LoadModule();
                 Call("OnSubModuleLoad");
                 Call("OnBeforeInitialModuleScreenSetAsRoot");
@@ -66,11 +73,17 @@ namespace Bloodlust.Launcher
 
         public void Tick(float dt) => Call("OnApplicationTick", dt);
 
-        // A mission as the host opens one: the module adds its behaviours, the mission screen is
+        // A mission as the host opens one: the host's own behaviours for its kind (a town visit's
+        // controller, ...) come first, the module adds its behaviours, the mission screen is
         // pushed with the mission's views, then the mission initialises.
-        public Mission StartMission(MissionMode mode = MissionMode.Battle, Mission.MissionCombatType combatType = Mission.MissionCombatType.Combat)
+        public Mission StartMission(MissionMode mode = MissionMode.Battle, Mission.MissionCombatType combatType = Mission.MissionCombatType.Combat, params MissionBehavior[] hostBehaviors)
         {
             var mission = new Mission("scene", mode, combatType) { IsFieldBattle = mode == MissionMode.Battle };
+            foreach (MissionBehavior behavior in hostBehaviors)
+            {
+                mission.AddMissionBehavior(behavior);
+            }
+
             _subModule.OnMissionBehaviorInitialize(mission);
             var screen = new MissionScreen(mission);
             ScreenManager.PushScreen(screen);

@@ -1,4 +1,4 @@
-// Stand-in for UIExtenderEx (Bannerlord.UIExtenderEx.Attributes, .Prefabs2): written from the mod's callers.
+// Stand-in for UIExtenderEx (its Attributes and Prefabs2 namespaces): written from the mod's callers.
 using System;
 
 namespace Bannerlord.UIExtenderEx.Attributes

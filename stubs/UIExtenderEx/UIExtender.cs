@@ -1,4 +1,4 @@
-// Stand-in for UIExtenderEx (Bannerlord.UIExtenderEx: the extender that finds and applies a module's extensions): written from the mod's callers.
+// Stand-in for UIExtenderEx (the extender that finds and applies a module's extensions): written from the mod's callers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -152,7 +152,7 @@ namespace Bannerlord.UIExtenderEx
                     return;
                 try
                 {
-                    _harmony = _harmony ?? new Harmony("bannerlord.uiextenderex.standin");
+                    _harmony = _harmony ?? new Harmony("uiextenderex.standin");
                     _harmony.Patch(original, postfix: new HarmonyMethod(typeof(UIExtender).GetMethod(postfix, BindingFlags.Static | BindingFlags.NonPublic)));
                     _patched.Add(original);
                 }

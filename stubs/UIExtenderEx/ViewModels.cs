@@ -1,4 +1,4 @@
-// Stand-in for UIExtenderEx (Bannerlord.UIExtenderEx.ViewModels): written from the mod's callers.
+// Stand-in for UIExtenderEx (its ViewModels namespace: view model mixins): written from the mod's callers.
 using TaleWorlds.Library;
 
 namespace Bannerlord.UIExtenderEx.ViewModels

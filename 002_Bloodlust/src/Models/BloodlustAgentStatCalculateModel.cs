@@ -75,6 +75,7 @@ namespace BloodLust.models
                 bool isFriendSolider = MissionHelper.IsFriendSolider(agent);
                 bool isEnemySolider = MissionHelper.IsEnemySolider(agent);
                 agent.HealthLimit = MissionHelper.UpdatedHealthLimit(agent, isFriendSolider, isEnemySolider, agent.HealthLimit);
+                MissionHelper.UpdateArmor(agent, ref agentDrivenProperties, isFriendSolider, isEnemySolider);
                 // Health is reset to the new limit so the soldier spawns at full health.
                 agent.Health = agent.HealthLimit;
             }

@@ -432,6 +432,37 @@ namespace TaleWorlds.Engine.GauntletUI
         public string MovieName { get; }
         public ViewModel DataSource { get; }
         public string PrefabPath { get; }
+
+        // Stand-in only: what the movie's widgets do with the data source through the bindings its
+        // prefab declares: a click runs the command a Command.Click names, a bound widget shows
+        // and writes back the property an "@Name" names.
+        public void Click(string command)
+        {
+            RequireBinding("Command.Click", command);
+            DataSource.GetType().GetMethod(command, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null)
+                .Invoke(DataSource, null);
+        }
+
+        public object GetValue(string property)
+        {
+            RequireBinding(null, "@" + property);
+            return DataSource.GetType().GetProperty(property, BindingFlags.Instance | BindingFlags.Public).GetValue(DataSource);
+        }
+
+        public void SetValue(string property, object value)
+        {
+            RequireBinding(null, "@" + property);
+            DataSource.GetType().GetProperty(property, BindingFlags.Instance | BindingFlags.Public).SetValue(DataSource, value);
+        }
+
+        private void RequireBinding(string attribute, string value)
+        {
+            if (!System.Xml.Linq.XDocument.Load(PrefabPath).Descendants().SelectMany(e => e.Attributes())
+                    .Any(a => a.Value == value && (attribute == null || a.Name.LocalName == attribute)))
+            {
+                throw new InvalidOperationException("The movie " + MovieName + " binds no " + value + ".");
+            }
+        }
     }
 
     // A screen layer that shows movies.

@@ -353,6 +353,7 @@ namespace TaleWorlds.MountAndBlade
                 {
                     WieldedPrimaryIndex = i;
                     OnAgentWieldedItemChange?.Invoke();
+                    MissionGameModels.Current?.AgentStatCalculateModel?.UpdateAgentStats(this, AgentDrivenProperties);
                     return;
                 }
             }

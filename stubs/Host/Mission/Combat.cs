@@ -74,13 +74,17 @@ namespace TaleWorlds.MountAndBlade
             ItemModifier = itemModifier;
             Banner = banner;
             CurrentUsageItem = item?.WeaponComponent?.PrimaryWeapon;
-            Amount = 1;
-            MaxAmount = 1;
-            HitPoints = 0;
-            ModifiedMaxHitPoints = 0;
-            MissileDamage = 0;
-            MissileSpeed = 0;
-            Weight = 0f;
+            // A stack of ammunition holds its stack count and a shield its hit points; missile
+            // damage and speed come from the item's usage, as changed by the modifier.
+            EquipmentElement element = new EquipmentElement(item, itemModifier);
+            short maxData = element.GetModifiedStackCountForUsage(0);
+            Amount = CurrentUsageItem != null && CurrentUsageItem.IsConsumable ? maxData : (short)1;
+            MaxAmount = Amount;
+            HitPoints = CurrentUsageItem != null && CurrentUsageItem.IsShield ? maxData : (short)0;
+            ModifiedMaxHitPoints = HitPoints;
+            MissileDamage = element.GetModifiedMissileDamageForUsage(0);
+            MissileSpeed = element.GetModifiedMissileSpeedForUsage(0);
+            Weight = item?.Weight ?? 0f;
             _ammoWeapon = null;
         }
 

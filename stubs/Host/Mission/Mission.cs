@@ -33,6 +33,7 @@ namespace TaleWorlds.MountAndBlade
                 Orientation = orientation;
                 HasRigidBody = hasRigidBody;
                 MissionObjectToIgnore = missionObjectToIgnore;
+                Entity = new GameEntity();
             }
 
             public Mission Mission { get; }
@@ -357,6 +358,23 @@ namespace TaleWorlds.MountAndBlade
                     agent.Equipment[i] = new MissionWeapon(element.Item, element.ItemModifier, null);
                 }
             }
+
+            // A bow or crossbow shoots the ammunition of its kind that the agent carries.
+            for (EquipmentIndex i = EquipmentIndex.WeaponItemBeginSlot; i < EquipmentIndex.NumAllWeaponSlots; i++)
+            {
+                MissionWeapon weapon = agent.Equipment[i];
+                WeaponClass ammoClass = weapon.CurrentUsageItem?.WeaponClass == WeaponClass.Bow ? WeaponClass.Arrow
+                    : weapon.CurrentUsageItem?.WeaponClass == WeaponClass.Crossbow ? WeaponClass.Bolt : WeaponClass.Undefined;
+                for (EquipmentIndex j = EquipmentIndex.WeaponItemBeginSlot; ammoClass != WeaponClass.Undefined && j < EquipmentIndex.NumAllWeaponSlots; j++)
+                {
+                    if (agent.Equipment[j].CurrentUsageItem?.WeaponClass == ammoClass)
+                    {
+                        weapon.AmmoWeapon = agent.Equipment[j];
+                        agent.Equipment[i] = weapon;
+                        break;
+                    }
+                }
+            }
         }
 
         private static void InitializeAgentStats(Agent agent, AgentBuildData agentBuildData)
@@ -430,8 +448,9 @@ namespace TaleWorlds.MountAndBlade
             return missile;
         }
 
-        // Stand-in only: a missile lands. Every behaviour's OnMissileHit runs; a missile that
-        // reaches a victim then hits it as HitAgent does, and leaves MissilesList.
+        // Stand-in only: a missile lands. A missile that reaches a victim hits it as HitAgent
+        // does (the blow is worked out when it lands), then every behaviour's OnMissileHit runs
+        // with the collision's damage, and the missile leaves MissilesList.
         public Blow MissileHit(Missile missile, Agent victim, bool isCanceled, AttackCollisionData collisionData)
         {
             collisionData.IsMissile = true;
@@ -442,18 +461,20 @@ namespace TaleWorlds.MountAndBlade
                 collisionData.MissileSpeed = velocity.Normalize();
             }
 
+            Blow blow = default(Blow);
+            if (!isCanceled && victim != null)
+            {
+                blow = HitAgent(victim, missile.ShooterAgent, missile.Weapon, collisionData);
+                collisionData.InflictedDamage = blow.InflictedDamage;
+            }
+
             foreach (MissionBehavior behavior in _missionBehaviors.ToList())
             {
                 behavior.OnMissileHit(missile.ShooterAgent, victim, isCanceled, collisionData);
             }
 
             MissilesList.Remove(missile);
-            if (isCanceled || victim == null)
-            {
-                return default(Blow);
-            }
-
-            return HitAgent(victim, missile.ShooterAgent, missile.Weapon, collisionData);
+            return blow;
         }
 
         // Stand-in only: one blow lands on an agent. The strike-magnitude model gives the
@@ -807,8 +828,6 @@ namespace TaleWorlds.MountAndBlade
             }
             else if (agent.Controller != AgentControllerType.AI && oldController == AgentControllerType.AI)
             {
-                agent.OnAgentWieldedItemChange -= component.DisablePickUpForAgentIfNeeded;
-                agent.OnAgentMountedStateChanged -= component.DisablePickUpForAgentIfNeeded;
                 component.DisablePickUpForAgentIfNeeded();
             }
         }

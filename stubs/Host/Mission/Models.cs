@@ -73,8 +73,17 @@ namespace TaleWorlds.MountAndBlade
         {
         }
 
+        // The driven speeds are worked out afresh on every update: an unchanged agent has the base 1.
         public override void UpdateAgentStats(Agent agent, AgentDrivenProperties agentDrivenProperties)
         {
+            agentDrivenProperties.MaxSpeedMultiplier = 1f;
+            agentDrivenProperties.CombatMaxSpeedMultiplier = 1f;
+            agentDrivenProperties.SwingSpeedMultiplier = 1f;
+            agentDrivenProperties.ThrustOrRangedReadySpeedMultiplier = 1f;
+            agentDrivenProperties.ReloadSpeed = 1f;
+            agentDrivenProperties.MountSpeed = 1f;
+            agentDrivenProperties.MountManeuver = 1f;
+            agentDrivenProperties.MountChargeDamage = 1f;
         }
 
         public override float GetDifficultyModifier() => 1f;

@@ -105,7 +105,7 @@ namespace BloodLust.Events.CustomEvents
                 {
                     if (Settings.EnableMountIncreaseLog)
                     {
-                        Message.MountHealthLimitMessage(agentHero);
+                        Message.MountHealthLimitMessage(agentHero.MountAgent);
                     }
 
                     agentHero.MountAgent.HealthLimit++;
