@@ -34,7 +34,7 @@ namespace Bloodlust.Tests
 
         public Team Enemy { get; }
 
-        public static Battle Start(MissionMode mode = MissionMode.Battle)
+        public static Battle Start(MissionMode mode = MissionMode.Battle, params MissionBehavior[] hostBehaviors)
         {
             ModuleLauncher launcher = ModuleLauncher.StartCampaign();
             Helper.ApplicableHeroes.SelectedIndex = 1;
@@ -47,7 +47,7 @@ namespace Bloodlust.Tests
             HotKeyHelper.ChangeArrowMethod.SelectedValue = "Ctrl+F";
             MBInformationManager.MultiSelectionInquiries.Clear();
             InformationManager.Messages.Clear();
-            return new Battle(launcher, launcher.StartMission(mode));
+            return new Battle(launcher, launcher.StartMission(mode, Mission.MissionCombatType.Combat, hostBehaviors));
         }
 
         public Agent Spawn(BasicCharacterObject character, Team team, Equipment equipment = null, bool player = false, IAgentOriginBase origin = null)

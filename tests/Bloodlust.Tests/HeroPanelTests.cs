@@ -1,0 +1,103 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using Bannerlord.UIExtenderEx;
+using BloodLust;
+using BloodLust.behaviors;
+using BloodLust.helpers;
+using BloodLust.mcm;
+using Bloodlust.Launcher;
+using TaleWorlds.CampaignSystem;
+using TaleWorlds.CampaignSystem.ViewModelCollection.Encyclopedia.Pages;
+using TaleWorlds.Engine.GauntletUI;
+using Xunit;
+
+namespace Bloodlust.Tests
+{
+    public class HeroPanelTests
+    {
+        [Fact]
+        public void HeroPanel_HeroPageShowsTitleKillAndBonusRows_AndRefreshDoesNotStackThem()
+        {
+            ModuleLauncher.StartCampaign();
+            CommonBehavior.BloodLustData["main_hero"] = new BloodLustStruct(killAmount: 250, arrowKillAmount: 30);
+            Helper.ApplicableHeroes.SelectedIndex = 0;
+            BloodLustSettings settings = BloodLustSettings.Instance;
+            settings.EnableHealthIncrease = true;
+            settings.IncreaseHealthLimitNeedKill = 100;
+            settings.IncreaseHealthLimitAmount = 5;
+            settings.EnableAttributeIncrease = settings.EnableRangedWeaponIncrease = settings.EnableSpeedIncrease = false;
+            settings.EnableMountIncrease = settings.EnableTroop = settings.EnableInventoryIncrease = settings.EnablePartyStatus = false;
+            settings.ShootingAmountNeedKill = 0;
+
+            var page = new HeroPage(Hero.MainHero);
+            page.ViewModel.RefreshValues();
+
+            Assert.Equal(new[] { "Bloodlust Statistics", "Total Kills: 250", "Bow Kills: 30", "Health Bonus: +10" }, page.Shown());
+        }
+
+        [Fact]
+        public void HeroPanel_HeroWithoutRecordShowsTheNoDataRow()
+        {
+            ModuleLauncher.StartCampaign();
+            CommonBehavior.BloodLustData.Remove("hero_unrecorded");
+
+            var page = new HeroPage(new Hero("hero_unrecorded"));
+
+            Assert.Equal(new[] { "Bloodlust Statistics", "Battle Record: No data" }, page.Shown());
+        }
+
+        // The host opening a hero's encyclopedia page: its view model, the movie loaded on a layer
+        // (extended by the module's prefab extensions), then the values refreshed.
+        private sealed class HeroPage
+        {
+            private readonly GauntletMovieIdentifier _movie;
+
+            public HeroPage(Hero hero)
+            {
+                ViewModel = new EncyclopediaHeroPageVM(hero);
+                _movie = new GauntletLayer("EncyclopediaHeroPage", 0).LoadMovie("EncyclopediaHeroPage", ViewModel);
+                ViewModel.RefreshValues();
+            }
+
+            public EncyclopediaHeroPageVM ViewModel { get; }
+
+            // The bound texts inside the page's InfoContainer; a list row's texts are joined by a space.
+            public List<string> Shown()
+            {
+                XmlNode info = UIExtender.GetMovieDocument(_movie).SelectSingleNode("descendant::Widget[@Id='InfoContainer']");
+                return Texts(info, name => UIExtender.TryGetDataSourceValue(ViewModel, name, out object value) ? value : null);
+            }
+
+            private static List<string> Texts(XmlNode node, Func<string, object> value)
+            {
+                var texts = new List<string>();
+                foreach (XmlElement element in node.ChildNodes.OfType<XmlElement>())
+                {
+                    string text = element.GetAttribute("Text");
+                    if (text.StartsWith("@"))
+                    {
+                        texts.Add(value(text.Substring(1))?.ToString());
+                    }
+
+                    string scope = element.GetAttribute("DataSource");
+                    if (scope.StartsWith("{") && element["ItemTemplate"] is XmlElement template)
+                    {
+                        foreach (object item in (IEnumerable)value(scope.Trim('{', '}')))
+                        {
+                            texts.Add(string.Join(" ", Texts(template, name => item.GetType().GetProperty(name)?.GetValue(item))));
+                        }
+                    }
+                    else
+                    {
+                        texts.AddRange(Texts(element, value));
+                    }
+                }
+
+                return texts;
+            }
+        }
+    }
+}

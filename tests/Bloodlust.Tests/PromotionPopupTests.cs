@@ -1,0 +1,104 @@
+using System.Linq;
+using BloodLust.views;
+using TaleWorlds.CampaignSystem;
+using TaleWorlds.Engine.GauntletUI;
+using TaleWorlds.MountAndBlade;
+using TaleWorlds.ScreenSystem;
+using Xunit;
+
+namespace Bloodlust.Tests
+{
+    public class PromotionPopupTests
+    {
+        [Fact]
+        public void PromotionPopup_WonBattleListsBothSoldiers_PromotingTheAffordableOneMakesAHeroForItsRenown()
+        {
+            var battle = PromotionBattle.Start(renown: 10);
+            Agent affordable = battle.Soldier(kills: 2);
+            Agent tooDear = battle.Soldier(kills: 6);
+            int heroes = Hero.AllAliveHeroes.Count;
+
+            battle.Win();
+
+            PromotionSelectionVM popup = PromotionBattle.Popup();
+            GauntletMovieIdentifier movie = ScreenManager.TopScreen.Layers.OfType<GauntletLayer>().SelectMany(l => l.Movies).Single();
+            Assert.Empty(PrefabBindings.Unbound(movie.PrefabPath, typeof(PromotionSelectionVM)));
+            Assert.Equal(0f, battle.Battle.Mission.TimeSpeed);
+            Assert.Equal(new[] { tooDear, affordable }, popup.Candidates.Select(c => c.Agent));
+            Assert.Equal(new[] { "12", "4" }, popup.Candidates.Select(c => c.RenownCostText));
+            PromotionCandidateVM dear = popup.Candidates[0], cheap = popup.Candidates[1];
+            Assert.False(dear.IsEnabled);
+
+            dear.ExecuteToggle();
+            Assert.False(dear.IsSelected);
+            Assert.False(popup.CanPromote);
+            cheap.ExecuteToggle();
+            Assert.True(popup.CanPromote);
+            popup.ExecutePromote();
+
+            Assert.Null(PromotionBattle.Popup());
+            Assert.Equal(1f, battle.Battle.Mission.TimeSpeed);
+            Assert.Equal(6f, Clan.PlayerClan.Renown);
+            Assert.Equal(heroes + 1, Hero.AllAliveHeroes.Count);
+            Assert.True(affordable.IsHero);
+            Assert.Same(Clan.PlayerClan, ((CharacterObject)affordable.Character).HeroObject.Clan);
+            Assert.False(tooDear.IsHero);
+        }
+
+        [Fact]
+        public void PromotionPopup_CancelClosesIt_WithNothingPromoted()
+        {
+            var battle = PromotionBattle.Start(renown: 10);
+            Agent soldier = battle.Soldier(kills: 1);
+            battle.Win();
+
+            PromotionSelectionVM popup = PromotionBattle.Popup();
+            popup.Candidates.Single().ExecuteToggle();
+            popup.ExecuteCancel();
+
+            Assert.Null(PromotionBattle.Popup());
+            Assert.Equal(1f, battle.Battle.Mission.TimeSpeed);
+            Assert.Equal(10f, Clan.PlayerClan.Renown);
+            Assert.False(soldier.IsHero);
+        }
+
+        [Fact]
+        public void PromotionPopup_LostBattleOpensNothing()
+        {
+            var battle = PromotionBattle.Start(renown: 10);
+            battle.Soldier(kills: 1);
+
+            battle.Battle.Mission.SetMissionResult(new MissionResult(false, playerDefeated: true));
+
+            Assert.Null(PromotionBattle.Popup());
+        }
+
+        // Costs 6, 4 and 2 against 9 renown: select affordable takes 6 and 2 (4 would go over), and
+        // adding 4 by hand goes over the budget by 3, which blocks promoting.
+        [Fact]
+        public void PromotionPopup_SelectAffordableStaysWithinRenown_AndOverBudgetBlocksPromote()
+        {
+            var battle = PromotionBattle.Start(renown: 9);
+            battle.Soldier(kills: 3);
+            battle.Soldier(kills: 2);
+            battle.Soldier(kills: 1);
+            battle.Win();
+            PromotionSelectionVM popup = PromotionBattle.Popup();
+
+            popup.ExecuteSelectAffordable();
+            Assert.Equal(new[] { true, false, true }, popup.Candidates.Select(c => c.IsSelected));
+            Assert.True(popup.CanPromote);
+
+            popup.Candidates[1].ExecuteToggle();
+            Assert.False(popup.CanPromote);
+            Assert.Contains("3", popup.SelectionWarningText);
+            popup.ExecutePromote();
+            Assert.NotNull(PromotionBattle.Popup());
+
+            popup.ExecuteClearSelection();
+            Assert.All(popup.Candidates, c => Assert.False(c.IsSelected));
+            Assert.Equal(string.Empty, popup.SelectionWarningText);
+            popup.ExecuteCancel();
+        }
+    }
+}
