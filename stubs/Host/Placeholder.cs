@@ -1,1 +1,0 @@
-namespace StandIn { internal static class Placeholder {} }
