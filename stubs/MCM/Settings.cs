@@ -29,8 +29,6 @@ namespace MCM.Abstractions.Base
 
         public IEnumerable<SettingsRow> Rows => Groups.SelectMany(g => g.Rows);
 
-        public SettingsGroup GetGroup(string name) => Groups.FirstOrDefault(g => g.Name == name);
-
         public SettingsRow GetRow(string id) => Rows.FirstOrDefault(r => r.Id == id);
 
         private SettingsRow RequireRow(string id) =>

@@ -210,19 +210,9 @@ namespace TaleWorlds.CampaignSystem
 
         public static CampaignTime Days(float days) => new CampaignTime(days);
 
-        public static CampaignTime Hours(float hours) => new CampaignTime(hours / 24d);
-
         public static CampaignTime Years(float years) => new CampaignTime(years * (double)DaysInYear);
 
-        public float ToDays => (float)_days;
-
-        public float ToHours => (float)(_days * 24d);
-
         public float ToYears => (float)(_days / DaysInYear);
-
-        public float ElapsedDaysUntilNow => (float)(Now._days - _days);
-
-        public float ElapsedYearsUntilNow => (float)((Now._days - _days) / DaysInYear);
 
         public bool IsPast => _days < Now._days;
 

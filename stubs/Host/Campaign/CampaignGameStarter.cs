@@ -34,10 +34,6 @@ namespace TaleWorlds.CampaignSystem
 
         public IEnumerable<CampaignBehaviorBase> CampaignBehaviors => _campaignBehaviors;
 
-        public IReadOnlyList<GameMenuOption> GameMenuOptions => _gameMenuOptions;
-
-        public IReadOnlyList<ConversationSentence> ConversationSentences => _conversationSentences;
-
         public void AddModel(GameModel model)
         {
             if (model != null)
@@ -89,12 +85,6 @@ namespace TaleWorlds.CampaignSystem
         public GameMenuOption GetGameMenuOption(string menuId, string optionId)
         {
             return _gameMenuOptions.LastOrDefault(o => o.MenuId == menuId && o.OptionId == optionId);
-        }
-
-        // Stand-in: the options of one menu, in the order of their index.
-        public List<GameMenuOption> GetGameMenuOptions(string menuId)
-        {
-            return _gameMenuOptions.Where(o => o.MenuId == menuId).OrderBy(o => o.Index < 0 ? int.MaxValue : o.Index).ToList();
         }
 
         // Stand-in: find a recorded conversation line by its id.

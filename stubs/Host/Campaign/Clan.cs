@@ -59,18 +59,6 @@ namespace TaleWorlds.CampaignSystem
             Wars.Add((faction1.MapFaction ?? faction1, faction2.MapFaction ?? faction2));
         }
 
-        public static void SetNeutral(IFaction faction1, IFaction faction2)
-        {
-            if (faction1 == null || faction2 == null)
-            {
-                return;
-            }
-            var map1 = faction1.MapFaction ?? faction1;
-            var map2 = faction2.MapFaction ?? faction2;
-            Wars.Remove((map1, map2));
-            Wars.Remove((map2, map1));
-        }
-
         // Stand-in: a new campaign starts at peace.
         public static void Reset()
         {
@@ -126,15 +114,11 @@ namespace TaleWorlds.CampaignSystem
 
         public bool IsBanditFaction { get; set; }
 
-        public bool IsEliminated { get; set; }
-
         public IFaction MapFaction => (IFaction)Kingdom ?? this;
 
         public List<Hero> Heroes => _heroes;
 
         public List<Hero> Companions => _companions;
-
-        public List<Hero> AliveLords => _heroes.Where(h => h.IsAlive && h.IsLord).ToList();
 
         public List<WarPartyComponent> WarPartyComponents { get; } = new List<WarPartyComponent>();
 

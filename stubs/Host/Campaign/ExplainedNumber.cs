@@ -105,16 +105,6 @@ namespace TaleWorlds.CampaignSystem
             return _lines == null ? new List<(string, float)>() : _lines.Select(l => (l.Name, l.Value)).ToList();
         }
 
-        public string GetExplanations()
-        {
-            var builder = new StringBuilder();
-            foreach (var line in GetLines())
-            {
-                builder.AppendLine($"{line.name}: {line.number:+0.##;-0.##;0}");
-            }
-            return builder.ToString();
-        }
-
         public override string ToString() => ResultNumber.ToString("0.##");
     }
 }

@@ -161,10 +161,6 @@ namespace TaleWorlds.CampaignSystem
 
         public bool IsAlive => State != CharacterStates.Dead;
 
-        public bool IsDead => State == CharacterStates.Dead;
-
-        public bool IsPrisoner => State == CharacterStates.Prisoner;
-
         public float Age => (CampaignTime.Now - BirthDay).ToYears;
 
         public bool IsChild => Age < HeroComesOfAge;
@@ -625,8 +621,6 @@ namespace TaleWorlds.CampaignSystem
             HeroObject != null ? HeroObject.GetSkillValue(skill) : base.GetSkillValue(skill);
 
         public int GetTraitLevel(TraitObject trait) => HeroObject?.GetTraitLevel(trait) ?? 0;
-
-        public static CharacterObject PlayerCharacter => Hero.MainHero?.CharacterObject;
 
         // Looks a character up by its string id in the game's object manager.
         public static CharacterObject Find(string idString)

@@ -96,8 +96,6 @@ namespace TaleWorlds.CampaignSystem.Party
 
         public bool IsVillager => VillagerPartyComponent != null;
 
-        public bool IsLordParty => WarPartyComponent != null;
-
         // A number in [0, 1) that stays the same for this party.
         public float RandomFloat()
         {
@@ -131,10 +129,6 @@ namespace TaleWorlds.CampaignSystem.Party
 
         public Settlement Settlement { get; private set; }
 
-        public bool IsMobile => MobileParty != null;
-
-        public bool IsSettlement => Settlement != null;
-
         public TroopRoster MemberRoster { get; } = new TroopRoster();
 
         public TroopRoster PrisonRoster { get; } = new TroopRoster();
@@ -152,8 +146,6 @@ namespace TaleWorlds.CampaignSystem.Party
         public bool IsActive => MobileParty?.IsActive ?? true;
 
         public int NumberOfPrisoners => PrisonRoster.TotalManCount;
-
-        public int NumberOfAllMembers => MemberRoster.TotalManCount;
 
         // The limits come from the campaign's party size limit model.
         public int PartySizeLimit =>
@@ -308,10 +300,6 @@ namespace TaleWorlds.CampaignSystem.Roster
 
         public int TotalManCount => _elements.Sum(e => e.Number);
 
-        public int TotalHeroes => _elements.Where(e => e.Character?.IsHero == true).Sum(e => e.Number);
-
-        public int TotalRegulars => TotalManCount - TotalHeroes;
-
         public MBList<TroopRosterElement> GetTroopRoster()
         {
             var list = new MBList<TroopRosterElement>();
@@ -328,10 +316,6 @@ namespace TaleWorlds.CampaignSystem.Roster
             int index = FindIndexOfTroop(troop);
             return index >= 0 ? _elements[index].Number : 0;
         }
-
-        public CharacterObject GetCharacterAtIndex(int index) => _elements[index].Character;
-
-        public int GetElementNumber(int index) => _elements[index].Number;
 
         // Adds (or, with a negative count, removes) troops; a line that reaches zero goes away.
         public int AddToCounts(CharacterObject character, int count, bool insertAtFront = false, int woundedCount = 0,
@@ -378,11 +362,6 @@ namespace TaleWorlds.CampaignSystem.Roster
             return at;
         }
 
-        public void AddToCountsAtIndex(int index, int countChange, int woundedCountChange = 0, int xpChange = 0, bool removeDepleted = true)
-        {
-            AddToCounts(_elements[index].Character, countChange, false, woundedCountChange, xpChange, removeDepleted);
-        }
-
         // Adds every line of another roster to this one.
         public void Add(TroopRoster troopRoster)
         {
@@ -396,26 +375,7 @@ namespace TaleWorlds.CampaignSystem.Roster
             }
         }
 
-        public void RemoveTroop(CharacterObject troop, int numberToRemove = 1)
-        {
-            AddToCounts(troop, -numberToRemove);
-        }
-
         public void Clear() => _elements.Clear();
-
-        // One element per soldier.
-        public FlattenedTroopRoster ToFlattenedRoster()
-        {
-            var flattened = new FlattenedTroopRoster();
-            foreach (var element in _elements)
-            {
-                for (int i = 0; i < element.Number; i++)
-                {
-                    flattened.Add(element.Character, i < element.WoundedNumber);
-                }
-            }
-            return flattened;
-        }
     }
 
     // One soldier of a flattened roster.
@@ -489,8 +449,6 @@ namespace TaleWorlds.CampaignSystem.Roster
         private readonly List<KeyValuePair<ItemObject, int>> _items = new List<KeyValuePair<ItemObject, int>>();
 
         public int Count => _items.Count;
-
-        public int TotalItemCount => _items.Sum(i => i.Value);
 
         public int GetItemNumber(ItemObject item)
         {

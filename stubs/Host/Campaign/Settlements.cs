@@ -58,10 +58,6 @@ namespace TaleWorlds.CampaignSystem.Settlements
 
         public bool IsCastle => Town != null && Town.IsCastle;
 
-        public bool IsFortification => Town != null;
-
-        public bool IsVillage => Village != null;
-
         public SiegeEvent SiegeEvent { get; set; }
 
         public bool IsUnderSiege => SiegeEvent != null;
@@ -195,8 +191,6 @@ namespace TaleWorlds.CampaignSystem.Settlements.Workshops
 
         public Hero Owner { get; set; }
 
-        public int Capital { get; set; }
-
         public TextObject Name => WorkshopType?.Name;
     }
 }
@@ -224,17 +218,9 @@ namespace TaleWorlds.CampaignSystem.Siege
 
         public TextObject Name { get; set; }
 
-        public bool IsRanged { get; set; }
-
-        public float ManDayCost { get; set; }
-
         public float BaseHitPoints { get; set; }
 
         public float Damage { get; set; }
-
-        public float HitChance { get; set; }
-
-        public int CampaignRateOfFirePerDay { get; set; }
     }
 
     // A besieging side's plan.
@@ -271,8 +257,6 @@ namespace TaleWorlds.CampaignSystem.Siege
 
         public List<MobileParty> Parties { get; } = new List<MobileParty>();
 
-        public List<SiegeEngineType> SiegeEngines { get; } = new List<SiegeEngineType>();
-
         public SiegeStrategy SiegeStrategy { get; set; }
 
         public IEnumerable<PartyBase> GetInvolvedPartiesForEventType(MapEvent.BattleTypes battleType = MapEvent.BattleTypes.Siege)
@@ -306,15 +290,6 @@ namespace TaleWorlds.CampaignSystem.Siege
         {
             return side == BattleSideEnum.Attacker ? (ISiegeEventSide)BesiegerCamp : BesiegedSettlement;
         }
-
-        // The siege ends: the settlement is no longer besieged.
-        public void FinalizeSiegeEvent()
-        {
-            if (BesiegedSettlement != null && BesiegedSettlement.SiegeEvent == this)
-            {
-                BesiegedSettlement.SiegeEvent = null;
-            }
-        }
     }
 }
 
@@ -344,14 +319,6 @@ namespace TaleWorlds.CampaignSystem.MapEvents
 
         public Settlement MapEventSettlement { get; set; }
 
-        public List<PartyBase> AttackerParties { get; } = new List<PartyBase>();
-
-        public List<PartyBase> DefenderParties { get; } = new List<PartyBase>();
-
-        public IEnumerable<PartyBase> InvolvedParties => AttackerParties.Concat(DefenderParties);
-
-        public bool IsSiegeAssault => EventType == BattleTypes.Siege;
-
         public bool IsFieldBattle => EventType == BattleTypes.FieldBattle;
     }
 }
@@ -362,8 +329,6 @@ namespace TaleWorlds.CampaignSystem.Encounters
     public partial class PlayerEncounter
     {
         public static PlayerEncounter Current { get; set; }
-
-        public static Settlement EncounterSettlement => Current?.Settlement;
 
         public static MapEvent Battle => Current?.MapEvent;
 

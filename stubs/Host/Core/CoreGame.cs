@@ -104,27 +104,10 @@ namespace TaleWorlds.Core
         public IGameStarter Starter { get; set; }
     }
 
-    // The host's shared texts by id.
+    // The host's shared texts by id; the stand-in holds none, so an id comes back as its own text.
     public static partial class GameTexts
     {
-        private static readonly Dictionary<string, TextObject> _texts = new Dictionary<string, TextObject>();
-
-        public static TextObject FindText(string id, string variation = null)
-        {
-            string key = variation == null ? id : id + "." + variation;
-            if (_texts.TryGetValue(key, out var text) || _texts.TryGetValue(id, out text))
-            {
-                return text.CopyTextObject();
-            }
-
-            return new TextObject(id);
-        }
-
-        // Stand-in only: give a text to an id.
-        public static void SetText(string id, TextObject text)
-        {
-            _texts[id] = text;
-        }
+        public static TextObject FindText(string id, string variation = null) => new TextObject(id);
     }
 
     public partial class InquiryElement

@@ -128,12 +128,6 @@ namespace TaleWorlds.InputSystem
 
         public static GameKeyContext GetCategory(string categoryId) =>
             categoryId != null && _categories.TryGetValue(categoryId, out var category) ? category : null;
-
-        // Stand-in only: make a category known, as the host does for its own and the modules' key groups.
-        public static void RegisterCategory(GameKeyContext category)
-        {
-            _categories[category.GameKeyCategoryId] = category;
-        }
     }
 
     // The input of one screen layer: its hot key categories, answered from the keyboard.

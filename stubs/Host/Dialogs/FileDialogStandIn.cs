@@ -42,11 +42,6 @@ namespace StandIn.Dialogs
             lock (Gate) Answers.Enqueue(paths);
         }
 
-        public static void EnqueueCancel()
-        {
-            lock (Gate) Answers.Enqueue(null);
-        }
-
         public static void Reset()
         {
             lock (Gate)

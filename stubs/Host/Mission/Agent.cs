@@ -269,8 +269,6 @@ namespace TaleWorlds.MountAndBlade
 
         public Agent TargetAgent { get; set; }
 
-        public float MaximumSpeedLimit => _maximumSpeedLimit;
-
         public bool MaximumSpeedLimitIsMultiplier { get; private set; }
 
         public RidingOrder.RidingOrderEnum RidingOrder { get; private set; }
@@ -288,8 +286,6 @@ namespace TaleWorlds.MountAndBlade
         public Action OnAgentWieldedItemChange;
 
         public Action OnAgentMountedStateChanged;
-
-        public IReadOnlyList<AgentComponent> Components => _components;
 
         public HumanAIComponent HumanAIComponent => GetComponent<HumanAIComponent>();
 
@@ -399,8 +395,6 @@ namespace TaleWorlds.MountAndBlade
 
         public void ClearTargetFrame() => HasTargetFrame = false;
 
-        public void SetTargetPosition(Vec2 targetPosition) => HasTargetFrame = true;
-
         public void DisableScriptedMovement() => IsScriptedMovementEnabled = false;
 
         public void DisableScriptedCombatMovement() => IsScriptedCombatMovementEnabled = false;
@@ -500,8 +494,6 @@ namespace TaleWorlds.MountAndBlade
         }
 
         public Vec3 Position { get; set; }
-
-        public Vec3 GetGroundVec3() => Position;
     }
 
     public partial class AgentComponent

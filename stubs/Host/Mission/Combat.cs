@@ -272,15 +272,11 @@ namespace TaleWorlds.MountAndBlade
 
         public bool IsHorseCharge { get; set; }
 
-        public bool AttackBlockedWithShield { get; set; }
-
         public StrikeType StrikeType { get; set; }
 
         public DamageTypes DamageType { get; set; }
 
         public BoneBodyPartType VictimHitBodyPart { get; set; }
-
-        public CombatCollisionResult CollisionResult { get; set; }
 
         public float MissileSpeed { get; set; }
 

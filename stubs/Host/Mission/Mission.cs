@@ -174,14 +174,6 @@ namespace TaleWorlds.MountAndBlade
             }
         }
 
-        public void RemoveMissionBehavior(MissionBehavior missionBehavior)
-        {
-            if (_missionBehaviors.Remove(missionBehavior))
-            {
-                missionBehavior.OnRemoveBehavior();
-            }
-        }
-
         public T GetMissionBehavior<T>() where T : class => _missionBehaviors.OfType<T>().FirstOrDefault();
 
         public bool HasMissionBehavior<T>() where T : class => GetMissionBehavior<T>() != null;
@@ -762,8 +754,6 @@ namespace TaleWorlds.MountAndBlade
         public bool PlayerDefeated { get; }
 
         public bool EnemyRetreated { get; }
-
-        public bool BattleResolved => PlayerVictory || PlayerDefeated;
     }
 
     public partial struct MissionTime : IComparable<MissionTime>
@@ -782,10 +772,6 @@ namespace TaleWorlds.MountAndBlade
         public bool IsPast => Now.Seconds >= Seconds;
 
         public bool IsFuture => !IsPast;
-
-        public float ElapsedSeconds => Now.Seconds - Seconds;
-
-        public float RemainingSeconds => Seconds - Now.Seconds;
 
         public static MissionTime SecondsFromNow(float seconds) => new MissionTime(Now.Seconds + seconds);
 

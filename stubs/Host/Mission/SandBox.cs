@@ -6,11 +6,6 @@ namespace SandBox.Missions.MissionLogics
     // Handles fights that break out outside battles (brawls and the like).
     public partial class MissionFightHandler : MissionLogic
     {
-        public bool IsThereActiveFight { get; private set; }
-
-        public void StartFight() => IsThereActiveFight = true;
-
-        public void EndFight() => IsThereActiveFight = false;
     }
 }
 

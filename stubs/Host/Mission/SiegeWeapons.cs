@@ -13,12 +13,10 @@ namespace TaleWorlds.MountAndBlade
 
     public partial class UsableMissionObject : MissionObject
     {
-        public Agent UserAgent { get; set; }
     }
 
     public partial class SpawnedItemEntity : UsableMissionObject
     {
-        public MissionWeapon WeaponCopy { get; set; }
     }
 
     public partial class UsableMachine : MissionObject

@@ -32,14 +32,6 @@ namespace TaleWorlds.MountAndBlade
         {
         }
 
-        public virtual void OnGameLoaded(Game game, object initializerObject)
-        {
-        }
-
-        public virtual void OnGameEnd(Game game)
-        {
-        }
-
         public virtual void OnMissionBehaviorInitialize(Mission mission)
         {
         }

@@ -134,21 +134,9 @@ namespace TaleWorlds.MountAndBlade
 
         public ArrangementOrderEnum OrderEnum { get; }
 
-        public static ArrangementOrder ArrangementOrderCircle => new ArrangementOrder(ArrangementOrderEnum.Circle);
-
-        public static ArrangementOrder ArrangementOrderColumn => new ArrangementOrder(ArrangementOrderEnum.Column);
-
         public static ArrangementOrder ArrangementOrderLine => new ArrangementOrder(ArrangementOrderEnum.Line);
 
-        public static ArrangementOrder ArrangementOrderLoose => new ArrangementOrder(ArrangementOrderEnum.Loose);
-
-        public static ArrangementOrder ArrangementOrderScatter => new ArrangementOrder(ArrangementOrderEnum.Scatter);
-
         public static ArrangementOrder ArrangementOrderShieldWall => new ArrangementOrder(ArrangementOrderEnum.ShieldWall);
-
-        public static ArrangementOrder ArrangementOrderSkein => new ArrangementOrder(ArrangementOrderEnum.Skein);
-
-        public static ArrangementOrder ArrangementOrderSquare => new ArrangementOrder(ArrangementOrderEnum.Square);
     }
 
     public partial struct FormOrder
@@ -168,11 +156,7 @@ namespace TaleWorlds.MountAndBlade
 
         public FormOrderEnum OrderEnum { get; }
 
-        public static FormOrder FormOrderDeep => new FormOrder(FormOrderEnum.Deep);
-
         public static FormOrder FormOrderWide => new FormOrder(FormOrderEnum.Wide);
-
-        public static FormOrder FormOrderWider => new FormOrder(FormOrderEnum.Wider);
     }
 
     public partial struct RidingOrder
@@ -192,10 +176,6 @@ namespace TaleWorlds.MountAndBlade
         public RidingOrderEnum OrderEnum { get; }
 
         public static RidingOrder RidingOrderFree => new RidingOrder(RidingOrderEnum.Free);
-
-        public static RidingOrder RidingOrderMount => new RidingOrder(RidingOrderEnum.Mount);
-
-        public static RidingOrder RidingOrderDismount => new RidingOrder(RidingOrderEnum.Dismount);
     }
 
     public partial class Formation
@@ -327,8 +307,6 @@ namespace TaleWorlds.MountAndBlade
 
         public IEnumerable<Formation> Formations => FormationsIncludingEmpty.Where(f => f.CountOfUnits > 0);
 
-        public IReadOnlyList<Agent> TeamAgents => _teamAgents;
-
         public List<Agent> ActiveAgents => _teamAgents.Where(a => a.IsActive()).ToList();
 
         public Agent Leader { get; set; }
@@ -336,8 +314,6 @@ namespace TaleWorlds.MountAndBlade
         public Agent GeneralAgent { get; set; }
 
         public bool IsPlayerGeneral { get; set; }
-
-        public bool IsPlayerTeam => Mission != null && Mission.PlayerTeam == this;
 
         public OrderController PlayerOrderController { get; set; }
 
@@ -376,13 +352,6 @@ namespace TaleWorlds.MountAndBlade
         }
 
         public bool IsFriendOf(Team otherTeam) => otherTeam != null && (otherTeam == this || !IsEnemyOf(otherTeam));
-
-        public void SetIsEnemyOf(Team otherTeam, bool isEnemyOf)
-        {
-            Enemies.Remove(otherTeam);
-            Allies.Remove(otherTeam);
-            (isEnemyOf ? Enemies : Allies).Add(otherTeam);
-        }
 
         internal void AddAgent(Agent agent)
         {
@@ -442,10 +411,9 @@ namespace TaleWorlds.MountAndBlade
         }
     }
 
+    // Agents' scores for detachments; the stand-in's teams use no detachments, so there are none.
     public partial class DetachmentManager
     {
-        private readonly Dictionary<IDetachment, List<Agent>> _scores = new Dictionary<IDetachment, List<Agent>>();
-
         public DetachmentManager(Team team)
         {
             Team = team;
@@ -453,28 +421,8 @@ namespace TaleWorlds.MountAndBlade
 
         public Team Team { get; }
 
-        public void AddScoreOfAgentForDetachment(IDetachment detachment, Agent agent)
-        {
-            if (!_scores.TryGetValue(detachment, out List<Agent> agents))
-            {
-                agents = new List<Agent>();
-                _scores[detachment] = agents;
-            }
-
-            if (!agents.Contains(agent))
-            {
-                agents.Add(agent);
-            }
-        }
-
-        public bool HasScoreOfAgent(Agent agent) => _scores.Values.Any(list => list.Contains(agent));
-
         public void RemoveScoresOfAgentFromDetachments(Agent agent)
         {
-            foreach (List<Agent> agents in _scores.Values)
-            {
-                agents.Remove(agent);
-            }
         }
     }
 
@@ -492,8 +440,6 @@ namespace TaleWorlds.MountAndBlade
 
         public Team Team { get; }
 
-        public IReadOnlyList<TacticComponent> AvailableTactics => _availableTactics;
-
         public TacticComponent CurrentTactic { get; private set; }
 
         public void AddTacticOption(TacticComponent tacticOption)
@@ -503,8 +449,6 @@ namespace TaleWorlds.MountAndBlade
                 _availableTactics.Add(tacticOption);
             }
         }
-
-        public void RemoveTacticOption(Type tacticType) => _availableTactics.RemoveAll(t => t.GetType() == tacticType);
 
         public void ResetTactic(bool keepCurrentTactic = true)
         {

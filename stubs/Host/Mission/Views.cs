@@ -60,14 +60,5 @@ namespace TaleWorlds.MountAndBlade.View.Screens
                 view.OnMissionScreenInitialize();
             }
         }
-
-        public void CloseMissionViews()
-        {
-            foreach (MissionView view in MissionViews.ToList())
-            {
-                view.OnMissionScreenFinalize();
-                view.MissionScreen = null;
-            }
-        }
     }
 }
