@@ -55,7 +55,6 @@ namespace FeedbackServer
         public int RateLimit { get; set; }
         public int Port { get; private set; }
         public string BaseUrl => "http://127.0.0.1:" + Port;
-        public bool IsRunning => _listener?.IsListening == true;
 
         public IReadOnlyList<StoredFeedback> Reports
         {

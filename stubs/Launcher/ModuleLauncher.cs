@@ -4,10 +4,13 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Xml;
+using Bloodlust.Feedback;
+using StandIn.Dialogs;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.Party;
 using TaleWorlds.CampaignSystem.Settlements;
 using TaleWorlds.Core;
+using TaleWorlds.Library;
 using TaleWorlds.Library.CommandLineFunctionality;
 using TaleWorlds.Localization;
 using TaleWorlds.MountAndBlade;
@@ -46,6 +49,8 @@ namespace Bloodlust.Launcher
                 }
 
                 _subModule = LoadModule();
+                // Windows Forms' file dialog can't be had here: the feedback form's pickers show the stand-in's.
+                FeedbackReportPicker.ShowDialog = FileDialogStandIn.Open;
                 Call("OnSubModuleLoad");
                 Call("OnBeforeInitialModuleScreenSetAsRoot");
             }
@@ -64,6 +69,8 @@ namespace Bloodlust.Launcher
             }
             ScreenManager.PushScreen(new ScreenBase());
             _subModule.OnNewGameCreated(launcher.Game, launcher.Starter);
+            // The player has made the main hero.
+            CampaignEventDispatcher.Instance.OnCharacterCreationIsOver();
             CampaignEventDispatcher.Instance.OnSessionLaunched(launcher.Starter);
             return launcher;
         }
@@ -110,11 +117,15 @@ namespace Bloodlust.Launcher
                 .Invoke(_subModule, arguments);
         }
 
-        // The main hero with a clan and a party, in a town of the clan's.
+        // The main hero with a clan and a party of soldiers, in a town of the clan's, all of one
+        // culture that holds lord and wanderer templates of both sexes.
         private void BuildWorld()
         {
-            var clan = new Clan("player_faction", new TextObject("Player Clan")) { Tier = 1 };
-            var hero = new Hero("main_hero", new TextObject("Player")) { Clan = clan, Gold = 1000 };
+            var culture = new CultureObject("culture_1") { Name = new TextObject("Culture") };
+            culture.LordTemplates = new MBList<CharacterObject> { Template(culture, "lord", Occupation.Lord, false), Template(culture, "lord", Occupation.Lord, true) };
+            culture.NotableTemplates = new MBList<CharacterObject> { Template(culture, "wanderer", Occupation.Wanderer, false), Template(culture, "wanderer", Occupation.Wanderer, true) };
+            var clan = new Clan("player_faction", new TextObject("Player Clan")) { Tier = 1, Culture = culture };
+            var hero = new Hero("main_hero", new TextObject("Player")) { Clan = clan, Gold = 1000, Culture = culture };
             clan.Leader = hero;
             Hero.MainHero = hero;
             Game.PlayerTroop = hero.CharacterObject;
@@ -123,8 +134,12 @@ namespace Bloodlust.Launcher
             MobileParty.MainParty = party;
             hero.PartyBelongedTo = party;
             party.MemberRoster.AddToCounts(hero.CharacterObject, 1);
-            var settlement = new Settlement("town_1", new TextObject("Town")) { OwnerClan = clan };
+            party.MemberRoster.AddToCounts(new CharacterObject("soldier_1") { Name = new TextObject("Soldier"), Tier = 2, Culture = culture }, 10);
+            var settlement = new Settlement("town_1", new TextObject("Town")) { OwnerClan = clan, Culture = culture };
             Town = new Town(settlement);
         }
+
+        private static CharacterObject Template(CultureObject culture, string occupation, Occupation value, bool female) =>
+            new CharacterObject(occupation + "_template_" + (female ? "f" : "m")) { Name = new TextObject(occupation), Occupation = value, IsFemale = female, Culture = culture };
     }
 }

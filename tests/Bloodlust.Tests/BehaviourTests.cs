@@ -179,6 +179,7 @@ namespace Bloodlust.Tests
         {
             var launcher = Start();
             var hero = Hero.MainHero;
+            int attributes = hero.HeroDeveloper.UnspentAttributePoints, focus = hero.HeroDeveloper.UnspentFocusPoints;
             hero.SetAttributeValue(DefaultCharacterAttributes.Vigor, 3);
             hero.SetAttributeValue(DefaultCharacterAttributes.Social, 2);
             hero.HeroDeveloper.AddFocus(DefaultSkills.OneHanded, 4, false);
@@ -187,8 +188,8 @@ namespace Bloodlust.Tests
             MBInformationManager.AnswerMultiSelectionInquiry(0);
             InformationManager.AnswerInquiry(true);
 
-            Assert.Equal(5, hero.HeroDeveloper.UnspentAttributePoints);
-            Assert.Equal(4, hero.HeroDeveloper.UnspentFocusPoints);
+            Assert.Equal(attributes + 5, hero.HeroDeveloper.UnspentAttributePoints);
+            Assert.Equal(focus + 4, hero.HeroDeveloper.UnspentFocusPoints);
             Assert.Equal(0, AttributeTotal(hero));
             Assert.Equal(0, hero.HeroDeveloper.GetFocus(DefaultSkills.OneHanded));
 
@@ -196,6 +197,12 @@ namespace Bloodlust.Tests
             Pick(launcher, "town_backstreet", "bloodlust_reset_hero_points");
             Assert.Empty(MBInformationManager.MultiSelectionInquiries);
             Assert.Equal(2, AttributeTotal(hero));
+
+            // A new campaign's main hero may reset once again.
+            launcher = Start();
+            Hero.MainHero.SetAttributeValue(DefaultCharacterAttributes.Vigor, 2);
+            Pick(launcher, "town_backstreet", "bloodlust_reset_hero_points");
+            Assert.NotEmpty(MBInformationManager.MultiSelectionInquiries);
         }
 
         private static void AutoAllocate(bool player)
@@ -313,16 +320,15 @@ namespace Bloodlust.Tests
         [InlineData(150, 5, 85, 0)]
         public void StartingPoints_ExtraPointsOnceWhenCharacterCreationIsOver(int attributes, int focus, int extraAttributes, int extraFocus)
         {
-            Start();
             BloodLustSettings.Instance.AttributePointsAtStart = attributes;
             BloodLustSettings.Instance.FocusPointsAtStart = focus;
+            Start();
             var developer = Hero.MainHero.HeroDeveloper;
+            Assert.Equal((extraAttributes, extraFocus), (developer.UnspentAttributePoints, developer.UnspentFocusPoints));
 
             CampaignEventDispatcher.Instance.OnCharacterCreationIsOver();
-            CampaignEventDispatcher.Instance.OnCharacterCreationIsOver();
 
-            Assert.Equal(extraAttributes, developer.UnspentAttributePoints);
-            Assert.Equal(extraFocus, developer.UnspentFocusPoints);
+            Assert.Equal((extraAttributes, extraFocus), (developer.UnspentAttributePoints, developer.UnspentFocusPoints));
         }
 
         private static CharacterObject Prisoners(int count, int tier = 1)

@@ -385,8 +385,8 @@ namespace Bloodlust.Tests
         // ---- InventoryCapacity ----
 
         [Theory]
-        [InlineData(true, true, 116)]    // 100 + 1 man * 10, plus 25 / 10 * 3
-        [InlineData(false, true, 110)]
+        [InlineData(true, true, 216)]    // 100 + 11 men * 10, plus 25 / 10 * 3
+        [InlineData(false, true, 210)]
         [InlineData(true, false, 100)]   // another hero's party, no men
         public void InventoryCapacity_MainHerosPartiesCarryMoreByKills(bool enable, bool mainHerosParty, float expected)
         {
@@ -452,10 +452,10 @@ namespace Bloodlust.Tests
         // ---- PartySpeedCalculating ----
 
         [Theory]
-        [InlineData(true, 100, 10, 5.14f)]   // 5 - 1 man * 0.01, plus 150 / 100 * 0.1
+        [InlineData(true, 100, 10, 5.04f)]   // 5 - 11 men * 0.01, plus 150 / 100 * 0.1
         [InlineData(true, 100, 5, 5f)]       // capped
-        [InlineData(false, 100, 5, 4.99f)]
-        [InlineData(true, 0, 1, 4.99f)]      // zero: no bonus and no cap
+        [InlineData(false, 100, 5, 4.89f)]
+        [InlineData(true, 0, 1, 4.89f)]      // zero: no bonus and no cap
         public void PartySpeed_RaisedByKillsAndCapped(bool enable, int needKill, int max, float expected)
         {
             Start();
@@ -613,7 +613,7 @@ namespace Bloodlust.Tests
             Start();
             S.EnableSettlement = enable;
             S.SiegeBuildingSpeedMultiplier = 3f;
-            MobileParty.MainParty.MemberRoster.AddToCounts(new CharacterObject("soldier"), 23);
+            MobileParty.MainParty.MemberRoster.AddToCounts(new CharacterObject("soldier"), 13);
             var enemyTown = new Settlement("enemy_town") { OwnerClan = EnemyHero().Clan };
             new Town(enemyTown);
             enemyTown.Party.MemberRoster.AddToCounts(new CharacterObject("guard"), 48);

@@ -10,6 +10,7 @@ using Bloodlust.Launcher;
 using FeedbackServer;
 using MCM.Abstractions.Base.Global;
 using StandIn.Dialogs;
+using TaleWorlds.InputSystem;
 using TaleWorlds.Engine.GauntletUI;
 using TaleWorlds.Library;
 using TaleWorlds.ScreenSystem;
@@ -102,14 +103,18 @@ namespace Bloodlust.Tests
         }
 
         [Fact]
-        public void Feedback_DraftTheServerAlreadyHolds_GetsDuplicateMessageAndIsMarkedReceived()
+        public void Feedback_EscapeClosesTheForm_ADraftTheServerAlreadyHoldsGetsDuplicateMessageAndIsMarkedReceived()
         {
             using var s = new FeedbackSession();
             GauntletMovieIdentifier form = s.OpenNew();
             form.SetValue("Title", "Horse stuck");
             form.SetValue("Description", "It does not move.");
-            form.Click("ExecuteCancel");
+            Input.SetKeyDown(InputKey.Escape, true);
+            Input.SetKeyDown(InputKey.Escape, false);
             s.Tick();
+            Input.EndFrame();
+            s.Tick();
+            Assert.Null(s.Form);
             string clientId = s.ReadDraft().GetProperty("ClientId").GetString();
             s.Post("{\"client_id\":\"" + clientId + "\",\"kind\":\"bug\",\"title\":\"t\",\"description\":\"d\",\"consent\":true}");
 

@@ -138,8 +138,7 @@ namespace Bloodlust.Tests
         {
             var battle = Battle.Start();
             Cloning(method: 2, playerKills: 600);
-            var culture = new CultureObject("lords_culture");
-            var lords = new[] { "lord_a", "lord_b", "lord_c" }.Select(id => new Hero(id) { Occupation = Occupation.Lord, Culture = culture }.CharacterObject).ToList();
+            var lords = new[] { "lord_a", "lord_b", "lord_c" }.Select(id => new Hero(id) { Occupation = Occupation.Lord, Culture = Clan.PlayerClan.Culture }.CharacterObject).ToList();
             var player = battle.SpawnMainHero();
 
             battle.PressCtrl(InputKey.D);

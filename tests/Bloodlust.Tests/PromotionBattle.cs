@@ -14,12 +14,10 @@ using TaleWorlds.ScreenSystem;
 
 namespace Bloodlust.Tests
 {
-    // A battle (Battle.cs) with friendly promotion on (cost = score, lords made from the clan
-    // culture's templates) in which main-party soldiers score kills, then the player wins.
+    // A battle (Battle.cs) with friendly promotion on (cost = score, lords made from the templates
+    // of the launcher's world culture) in which main-party soldiers score kills, then the player wins.
     internal sealed class PromotionBattle
     {
-        private readonly CultureObject _culture = new CultureObject("promotion_culture");
-
         private PromotionBattle(float renown)
         {
             Battle = Battle.Start();
@@ -33,8 +31,6 @@ namespace Bloodlust.Tests
             settings.RenownCostMultiplier = 1;
             settings.PromotionIsAlwaysFemale = false;
             Helper.PromotionHeroOccupations.SelectedIndex = 0;
-            _culture.LordTemplates = new MBList<CharacterObject> { Template(false), Template(true) };
-            Clan.PlayerClan.Culture = _culture;
             Clan.PlayerClan.Renown = renown;
         }
 
@@ -48,7 +44,7 @@ namespace Bloodlust.Tests
             CharacterObject troop = Battle.Troop(2);
             troop.Name = new TextObject("Soldier " + troop.StringId);
             troop.IsFemale = female;
-            troop.Culture = _culture;
+            troop.Culture = Clan.PlayerClan.Culture;
             Agent soldier = Battle.Spawn(troop, Battle.Player, origin: new PartyGroupAgentOrigin(PartyBase.MainParty, troop));
             for (int i = 0; i < kills; i++)
             {
@@ -64,8 +60,5 @@ namespace Bloodlust.Tests
         public static PromotionSelectionVM Popup() =>
             ScreenManager.TopScreen.Layers.OfType<GauntletLayer>().SelectMany(l => l.Movies)
                 .SingleOrDefault(m => m.MovieName == "BloodlustPromotionSelection")?.DataSource as PromotionSelectionVM;
-
-        private CharacterObject Template(bool female) =>
-            new CharacterObject("lord_template_" + (female ? "f" : "m")) { IsFemale = female, Culture = _culture, Occupation = Occupation.Lord };
     }
 }

@@ -15,17 +15,21 @@ namespace Bloodlust.Tests
     public class PromotionNameTests
     {
         [Fact]
-        public void PromotionNames_StartLoadsBothListsWithoutError()
+        public void PromotionNames_StartLoadsBothListsWithoutError_AndANewCampaignFreesTheTakenNames()
         {
             ModuleLauncher.StartCampaign();
-            CommonBehavior.MaleHeroNameList = new List<string>();
-            CommonBehavior.FeMaleHeroNameList = new List<string>();
-
-            Assert.NotEmpty(BloodSoliderSettings.HeroNameLoader.DeduplicateMaleHeroes);
-            Assert.NotEmpty(BloodSoliderSettings.HeroNameLoader.DeduplicateFeMaleHeroes);
+            HeroNameLoader loader = BloodSoliderSettings.HeroNameLoader;
+            int male = loader.DeduplicateMaleHeroes.Count, female = loader.DeduplicateFeMaleHeroes.Count;
+            Assert.NotEqual(0, male);
+            Assert.NotEqual(0, female);
             int shown = InformationManager.Messages.Count;
             new HeroNameLoader();
             Assert.Equal(shown, InformationManager.Messages.Count);
+
+            CommonBehavior.MaleHeroNameList.AddRange(loader.DeduplicateMaleHeroes.Select(n => n.Name));
+            CommonBehavior.FeMaleHeroNameList.Add(loader.DeduplicateFeMaleHeroes[0].Name);
+            ModuleLauncher.StartCampaign();
+            Assert.Equal((male, female), (loader.DeduplicateMaleHeroes.Count, loader.DeduplicateFeMaleHeroes.Count));
         }
 
         // All names of the gender but two are taken: two soldiers promoted in turn get those two, each

@@ -191,7 +191,7 @@ namespace BloodLust.Encyclopedia
                         }
                         if (settings.MountSpeedIncreaseNeedKill > 0)
                         {
-                            int mountSpeedBonus = data.KillAmount / settings.MountSpeedIncreaseNeedKill;
+                            int mountSpeedBonus = data.MountKillAmount / settings.MountSpeedIncreaseNeedKill;
                             if (mountSpeedBonus > 0)
                             {
                                 AddToStats($"{new TextObject("{=BL_Bonus_RideSpeed}Riding Speed Bonus:")}", mountSpeedBonus);
@@ -219,7 +219,7 @@ namespace BloodLust.Encyclopedia
                     {
                         if (settings.MountHealthLimitNeedKill > 0)
                         {
-                            int mountHealthBonus = data.KillAmount / settings.MountHealthLimitNeedKill;
+                            int mountHealthBonus = data.MountKillAmount / settings.MountHealthLimitNeedKill;
                             if (mountHealthBonus > 0)
                             {
                                 // Formatted to a string first, so AddToStats skips the N0 grouping
@@ -229,7 +229,7 @@ namespace BloodLust.Encyclopedia
                         }
                         if (settings.MountChargeDamageNeedKill > 0)
                         {
-                            int mountChargeDamageBonus = data.KillAmount / settings.MountChargeDamageNeedKill;
+                            int mountChargeDamageBonus = data.MountKillAmount / settings.MountChargeDamageNeedKill;
                             int mountChargeCap = settings.MountChargeDamageLimit;
                             if (mountChargeDamageBonus > 0)
                             {

@@ -538,10 +538,14 @@ namespace BloodLust.helpers
         // Initialize kill count data
         public static void InitKillCount()
         {
-            // Replaces all three dictionaries, which discards every recorded count.
+            // Replaces all three dictionaries, which discards every recorded count, and the respec
+            // list and used names, which belong to the campaign as well.
             CommonBehavior.BloodLustData = new Dictionary<string, BloodLustStruct>();
             CommonBehavior.BloodLustEnemySolider = new Dictionary<string, BloodLustStruct>();
             CommonBehavior.BloodLustMainHeroSolider = new Dictionary<string, BloodLustStruct>();
+            CommonBehavior.RespeccedHeroIds = new List<string>();
+            CommonBehavior.MaleHeroNameList = new List<string>();
+            CommonBehavior.FeMaleHeroNameList = new List<string>();
         }
 
         // Common private method to get kill data for a hero

@@ -195,7 +195,8 @@ namespace TaleWorlds.Core
         }
 
         // Stand-in only: answer the oldest open selection with the elements at these indexes
-        // (null means the negative option).
+        // (null means the negative option). As the host's inquiry, it refuses a disabled element
+        // or a count outside the inquiry's minimum and maximum, and stays open.
         public static bool AnswerMultiSelectionInquiry(params int[] selectedIndexes)
         {
             if (MultiSelectionInquiries.Count == 0)
@@ -204,6 +205,12 @@ namespace TaleWorlds.Core
             }
 
             MultiSelectionInquiryData data = MultiSelectionInquiries[0];
+            if (selectedIndexes != null && (selectedIndexes.Length < data.MinSelectableOptionCount
+                || selectedIndexes.Length > data.MaxSelectableOptionCount || selectedIndexes.Any(i => !data.InquiryElements[i].IsEnabled)))
+            {
+                return false;
+            }
+
             MultiSelectionInquiries.RemoveAt(0);
             if (selectedIndexes == null)
             {

@@ -124,7 +124,14 @@ namespace TaleWorlds.InputSystem
 
     public static partial class HotKeyManager
     {
-        private static readonly Dictionary<string, GameKeyContext> _categories = new Dictionary<string, GameKeyContext>();
+        // The host's own categories, registered at its start, each with Exit on Escape.
+        private static readonly Dictionary<string, GameKeyContext> _categories =
+            new[] { "GenericPanelGameKeyCategory", "GenericCampaignPanelsGameKeyCategory" }.ToDictionary(id => id, id =>
+            {
+                var category = new GameKeyContext(id);
+                category.RegisteredHotKeys.Add(new HotKey("Exit", id, InputKey.Escape));
+                return category;
+            });
 
         public static GameKeyContext GetCategory(string categoryId) =>
             categoryId != null && _categories.TryGetValue(categoryId, out var category) ? category : null;
@@ -158,19 +165,15 @@ namespace TaleWorlds.ScreenSystem
     // What input a layer takes from the layers beneath it.
     public partial class InputRestrictions
     {
-        public bool MouseVisibility { get; private set; }
-
         public InputUsageMask InputUsageMask { get; private set; } = InputUsageMask.Invalid;
 
         public void SetInputRestrictions(bool isMouseVisible = true, InputUsageMask mask = InputUsageMask.All)
         {
-            MouseVisibility = isMouseVisible;
             InputUsageMask = mask;
         }
 
         public void ResetInputRestrictions()
         {
-            MouseVisibility = false;
             InputUsageMask = InputUsageMask.Invalid;
         }
     }
@@ -242,8 +245,6 @@ namespace TaleWorlds.ScreenSystem
         private static readonly List<ScreenBase> _screens = new List<ScreenBase>();
 
         public static ScreenBase TopScreen => _screens.Count > 0 ? _screens[_screens.Count - 1] : null;
-
-        public static IReadOnlyList<ScreenBase> Screens => _screens;
 
         public static ScreenLayer FocusedLayer { get; internal set; }
 
@@ -349,13 +350,6 @@ namespace TaleWorlds.GauntletUI
     {
         private static Dictionary<Type, WidgetInfo> _widgetInfos = new Dictionary<Type, WidgetInfo>();
 
-        public WidgetInfo(Type type)
-        {
-            Type = type;
-        }
-
-        public Type Type { get; }
-
         // Throws KeyNotFoundException for a type that was not known at the last refresh.
         public static WidgetInfo GetWidgetInfo(Type type) => _widgetInfos[type];
 
@@ -379,7 +373,7 @@ namespace TaleWorlds.GauntletUI
                 {
                     if (typeof(Widget).IsAssignableFrom(type))
                     {
-                        infos[type] = new WidgetInfo(type);
+                        infos[type] = new WidgetInfo();
                     }
                 }
             }

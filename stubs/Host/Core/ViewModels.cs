@@ -25,6 +25,13 @@ namespace TaleWorlds.Core.ViewModelCollection.Information
         public TextObject HintText { get; set; }
 
         public string UniqueName { get; }
+
+        // Stand-in only: the hint the host shows as a tooltip while the pointer is over the bound widget.
+        public static TextObject ShownHint { get; private set; }
+
+        public void ExecuteBeginHint() => ShownHint = HintText;
+
+        public void ExecuteEndHint() => ShownHint = null;
     }
 }
 
