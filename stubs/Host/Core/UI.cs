@@ -93,16 +93,14 @@ namespace TaleWorlds.InputSystem
     // A named key the game reacts to ("Exit", "Confirm", ...).
     public partial class HotKey
     {
-        public HotKey(string id, string groupId, InputKey key)
+        public HotKey(string id, InputKey key)
         {
             Id = id;
-            GroupId = groupId;
             Key = key;
         }
 
         public string Id { get; }
-        public string GroupId { get; }
-        public InputKey Key { get; set; }
+        public InputKey Key { get; }
 
         public override string ToString() => Id;
     }
@@ -110,13 +108,6 @@ namespace TaleWorlds.InputSystem
     // A group of hot keys that a screen layer can listen to.
     public partial class GameKeyContext
     {
-        public GameKeyContext(string id)
-        {
-            GameKeyCategoryId = id;
-        }
-
-        public string GameKeyCategoryId { get; }
-
         public List<HotKey> RegisteredHotKeys { get; } = new List<HotKey>();
 
         public HotKey GetHotKey(string hotKeyId) => RegisteredHotKeys.FirstOrDefault(h => h.Id == hotKeyId);
@@ -128,8 +119,8 @@ namespace TaleWorlds.InputSystem
         private static readonly Dictionary<string, GameKeyContext> _categories =
             new[] { "GenericPanelGameKeyCategory", "GenericCampaignPanelsGameKeyCategory" }.ToDictionary(id => id, id =>
             {
-                var category = new GameKeyContext(id);
-                category.RegisteredHotKeys.Add(new HotKey("Exit", id, InputKey.Escape));
+                var category = new GameKeyContext();
+                category.RegisteredHotKeys.Add(new HotKey("Exit", InputKey.Escape));
                 return category;
             });
 
@@ -162,19 +153,16 @@ namespace TaleWorlds.InputSystem
 
 namespace TaleWorlds.ScreenSystem
 {
-    // What input a layer takes from the layers beneath it.
+    // What input a layer takes from the layers beneath it: the stand-in takes every input, so
+    // nothing is kept.
     public partial class InputRestrictions
     {
-        public InputUsageMask InputUsageMask { get; private set; } = InputUsageMask.Invalid;
-
         public void SetInputRestrictions(bool isMouseVisible = true, InputUsageMask mask = InputUsageMask.All)
         {
-            InputUsageMask = mask;
         }
 
         public void ResetInputRestrictions()
         {
-            InputUsageMask = InputUsageMask.Invalid;
         }
     }
 

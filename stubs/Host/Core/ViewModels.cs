@@ -18,13 +18,10 @@ namespace TaleWorlds.Core.ViewModelCollection.Information
         public HintViewModel(TextObject hintText, string uniqueName = null)
         {
             HintText = hintText;
-            UniqueName = uniqueName;
         }
 
         [DataSourceProperty]
         public TextObject HintText { get; set; }
-
-        public string UniqueName { get; }
 
         // Stand-in only: the hint the host shows as a tooltip while the pointer is over the bound widget.
         public static TextObject ShownHint { get; private set; }
