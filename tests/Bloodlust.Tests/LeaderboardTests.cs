@@ -62,14 +62,15 @@ namespace Bloodlust.Tests
             CommonBehavior.BloodLustData["hero_cy"] = new BloodLustStruct(killAmount: 7);
             BloodlustLeaderVMLayer.Create();
             BloodlustLeaderboardVM board = BloodlustLeaderVMLayer.GetVM();
+            GauntletMovieIdentifier movie = ScreenManager.TopScreen.Layers.OfType<GauntletLayer>().Single().Movies.Single();
 
-            board.SortController.ExecuteSortByName();
+            movie.Click("ExecuteSortByName");
             Assert.Equal(new[] { "Ana", "Cy", "Player" }, board.Entries.Select(e => e.HeroName));
-            board.SortController.ExecuteSortByName();
+            movie.Click("ExecuteSortByName");
             Assert.Equal(new[] { "Player", "Cy", "Ana" }, board.Entries.Select(e => e.HeroName));
-            board.SortController.ExecuteSortByKillCount();
+            movie.Click("ExecuteSortByKillCount");
             Assert.Equal(new[] { 5, 7, 20 }, board.Entries.Select(e => e.KillCount));
-            board.SortController.ExecuteSortByRank();
+            movie.Click("ExecuteSortByRank");
             Assert.Equal(new[] { 1, 3, 4 }, board.Entries.Select(e => e.Rank));
             BloodlustLeaderVMLayer.Delete();
         }

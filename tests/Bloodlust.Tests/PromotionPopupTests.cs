@@ -29,10 +29,10 @@ namespace Bloodlust.Tests
             PromotionCandidateVM dear = popup.Candidates[0], cheap = popup.Candidates[1];
             Assert.False(dear.IsEnabled);
 
-            dear.ExecuteToggle();
+            movie.Click("ExecuteToggle", 0);
             Assert.False(dear.IsSelected);
             Assert.False(popup.CanPromote);
-            cheap.ExecuteToggle();
+            movie.Click("ExecuteToggle", 1);
             Assert.True(popup.CanPromote);
             popup.ExecutePromote();
 

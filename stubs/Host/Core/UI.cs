@@ -1,9 +1,11 @@
 // Stand-in for the game host's API (TaleWorlds.InputSystem, TaleWorlds.ScreenSystem, TaleWorlds.Engine*, TaleWorlds.GauntletUI*, TaleWorlds.TwoDimension, TaleWorlds.LinQuick): written from the mod's callers.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using TaleWorlds.GauntletUI;
 using TaleWorlds.GauntletUI.PrefabSystem;
 using TaleWorlds.InputSystem;
@@ -428,13 +430,31 @@ namespace TaleWorlds.Engine.GauntletUI
         public string PrefabPath { get; }
 
         // Stand-in only: what the movie's widgets do with the data source through the bindings its
-        // prefab declares: a click runs the command a Command.Click names, a bound widget shows
-        // and writes back the property an "@Name" names.
-        public void Click(string command)
+        // prefab declares: a click runs the command a Command.Click names on the data source in force
+        // at that widget (each DataSource="{Name}" from the root down to it, and in a list's
+        // ItemTemplate the row that items names, outermost list first), a bound widget shows and
+        // writes back the property an "@Name" names.
+        public void Click(string command, params int[] items)
         {
             RequireBinding("Command.Click", command);
-            DataSource.GetType().GetMethod(command, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null)
-                .Invoke(DataSource, null);
+            XElement widget = XDocument.Load(PrefabPath).Descendants()
+                .First(e => (string)e.Attribute("Command.Click") == command);
+            object source = DataSource;
+            int item = 0;
+            foreach (XElement scope in widget.AncestorsAndSelf().Reverse())
+            {
+                string name = (string)scope.Attribute("DataSource");
+                if (name != null)
+                {
+                    source = source.GetType().GetProperty(name.Trim('{', '}'), BindingFlags.Instance | BindingFlags.Public).GetValue(source);
+                }
+                if (scope.Name.LocalName == "ItemTemplate")
+                {
+                    source = ((IList)source)[items[item++]];
+                }
+            }
+            source.GetType().GetMethod(command, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null)
+                .Invoke(source, null);
         }
 
         public object GetValue(string property)
