@@ -49,12 +49,14 @@ namespace Bannerlord.UIExtenderEx.Prefabs2
 {
     public enum InsertType
     {
-        // As the first child of the matched node.
+        // As a sibling just before the matched node.
         Prepend,
-        // As the last child of the matched node.
+        // As a sibling just after the matched node.
         Append,
         // In place of the matched node.
-        Replace
+        Replace,
+        // Inside the matched node, as the last of its Children.
+        Child
     }
 
     // A prefab extension that inserts the widgets of a prefab file at the matched node.

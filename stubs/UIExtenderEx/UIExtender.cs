@@ -358,12 +358,14 @@ namespace Bannerlord.UIExtenderEx
         private static void Insert(XmlDocument movie, XmlNode node, List<XmlNode> content, InsertType type)
         {
             var imported = content.Select(n => movie.ImportNode(n, true)).ToList();
-            if (type == InsertType.Replace)
+            if (type != InsertType.Child)
             {
                 var parent = node.ParentNode;
+                var before = type == InsertType.Append ? node.NextSibling : node;
                 foreach (var n in imported)
-                    parent.InsertBefore(n, node);
-                parent.RemoveChild(node);
+                    parent.InsertBefore(n, before);
+                if (type == InsertType.Replace)
+                    parent.RemoveChild(node);
                 return;
             }
 
@@ -373,17 +375,8 @@ namespace Bannerlord.UIExtenderEx
                 children = movie.CreateElement("Children");
                 node.AppendChild(children);
             }
-            if (type == InsertType.Append)
-            {
-                foreach (var n in imported)
-                    children.AppendChild(n);
-            }
-            else
-            {
-                var first = children.FirstChild;
-                foreach (var n in imported)
-                    children.InsertBefore(n, first);
-            }
+            foreach (var n in imported)
+                children.AppendChild(n);
         }
     }
 }

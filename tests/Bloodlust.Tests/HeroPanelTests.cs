@@ -12,6 +12,7 @@ using Bloodlust.Launcher;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.CampaignSystem.ViewModelCollection.Encyclopedia.Pages;
 using TaleWorlds.Engine.GauntletUI;
+using TaleWorlds.Library;
 using Xunit;
 
 namespace Bloodlust.Tests
@@ -49,25 +50,23 @@ namespace Bloodlust.Tests
             Assert.Equal(new[] { "Bloodlust Statistics", "Battle Record: No data" }, page.Shown());
         }
 
-        // The host opening a hero's encyclopedia page: its view model, the movie loaded on a layer
-        // (extended by the module's prefab extensions), then the values refreshed.
+        // A hero's encyclopedia page as the host opens it (its movie extended by the module's prefab extensions).
         private sealed class HeroPage
         {
             private readonly GauntletMovieIdentifier _movie;
 
             public HeroPage(Hero hero)
             {
-                ViewModel = new EncyclopediaHeroPageVM(hero);
-                _movie = new GauntletLayer("EncyclopediaHeroPage", 0).LoadMovie("EncyclopediaHeroPage", ViewModel);
-                ViewModel.RefreshValues();
+                _movie = EncyclopediaManager.GoToHeroPage(hero);
             }
 
-            public EncyclopediaHeroPageVM ViewModel { get; }
+            public ViewModel ViewModel => _movie.DataSource;
 
-            // The bound texts inside the page's InfoContainer; a list row's texts are joined by a space.
+            // The bound texts beside the page's InfoContainer (the panel is appended after it); a list
+            // row's texts are joined by a space.
             public List<string> Shown()
             {
-                XmlNode info = UIExtender.GetMovieDocument(_movie).SelectSingleNode("descendant::Widget[@Id='InfoContainer']");
+                XmlNode info = UIExtender.GetMovieDocument(_movie).SelectSingleNode("descendant::Widget[@Id='InfoContainer']/..");
                 return Texts(info, name => UIExtender.TryGetDataSourceValue(ViewModel, name, out object value) ? value : null);
             }
 

@@ -6,9 +6,11 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.Core;
+using TaleWorlds.Engine.GauntletUI;
 using TaleWorlds.InputSystem;
 using TaleWorlds.Library;
 using TaleWorlds.Localization;
+using TaleWorlds.ScreenSystem;
 
 namespace TaleWorlds.Core.ViewModelCollection.Information
 {
@@ -148,6 +150,21 @@ namespace TaleWorlds.CampaignSystem.ViewModelCollection.Encyclopedia.Pages
         public override void RefreshValues()
         {
             base.RefreshValues();
+        }
+    }
+
+    // Opens the encyclopedia's pages.
+    public static partial class EncyclopediaManager
+    {
+        // A hero's page, as the host opens it: the page's view model, refreshed, shown as the
+        // EncyclopediaHeroPage movie on a new layer of the top screen.
+        public static GauntletMovieIdentifier GoToHeroPage(Hero hero)
+        {
+            var page = new EncyclopediaHeroPageVM(hero);
+            page.RefreshValues();
+            var layer = new GauntletLayer("EncyclopediaHeroPage", 0);
+            ScreenManager.TopScreen.AddLayer(layer);
+            return layer.LoadMovie("EncyclopediaHeroPage", page);
         }
     }
 }
