@@ -39,6 +39,25 @@ namespace Bloodlust.Tests
             Assert.Equal(new[] { "Bloodlust Statistics", "Total Kills: 250", "Bow Kills: 30", "Health Bonus: +10" }, page.Shown());
         }
 
+        // The battle takes the mount bonuses from mount kills, so the panel does too.
+        [Fact]
+        public void HeroPanel_MountRowsFollowMountKills()
+        {
+            ModuleLauncher.StartCampaign();
+            CommonBehavior.BloodLustData["main_hero"] = new BloodLustStruct(killAmount: 250, mountKillAmount: 20);
+            Helper.ApplicableHeroes.SelectedIndex = 0;
+            BloodLustSettings settings = BloodLustSettings.Instance;
+            settings.EnableHealthIncrease = settings.EnableAttributeIncrease = settings.EnableRangedWeaponIncrease = false;
+            settings.EnableTroop = settings.EnableInventoryIncrease = settings.EnablePartyStatus = false;
+            settings.EnableSpeedIncrease = settings.EnableMountIncrease = true;
+            (settings.WalkSpeedIncreaseNeedKill, settings.SwingSpeedIncreaseNeedKill, settings.ThrustSpeedIncreaseNeedKill) = (0, 0, 0);
+            (settings.MountSpeedIncreaseNeedKill, settings.MountHealthLimitNeedKill, settings.MountChargeDamageNeedKill) = (10, 10, 10);
+            (settings.MountChargeDamageLimit, settings.ShootingAmountNeedKill) = (0, 0);
+
+            Assert.Equal(new[] { "Bloodlust Statistics", "Total Kills: 250", "Charge Kills: 20", "Riding Speed Bonus: 2", "Mount Health Bonus: 2", "Charge Damage Bonus: +2" },
+                new HeroPage(Hero.MainHero).Shown());
+        }
+
         [Fact]
         public void HeroPanel_HeroWithoutRecordShowsTheNoDataRow()
         {

@@ -262,7 +262,7 @@ namespace Bloodlust.Tests
             var s = BloodSoliderSettings.Instance;
             (s.EnableSoliderPromotion, s.EnableEnemySoliderPromotion, s.SoliderPromotionOnlyPlayerTeam) = (true, true, false);
             (s.PromotionLevel, s.MinScoresForPromotion, s.RenownCostMultiplier) = (2, 1, 1);
-            var culture = new CultureObject("promotion_culture") { LordTemplates = new MBList<CharacterObject> { new CharacterObject("promotion_lord") { Occupation = Occupation.Lord } } };
+            var culture = Clan.PlayerClan.Culture;
             var clan = new Clan("enemy_clan", new TextObject("Enemy Clan")) { Renown = 100, Culture = culture };
             var party = new MobileParty("enemy_party") { LeaderHero = new Hero("enemy_lord") { Clan = clan }, ActualClan = clan };
             Agent Veteran(int tier, int kills)

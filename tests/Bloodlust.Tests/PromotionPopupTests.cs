@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Xml.Linq;
 using BloodLust.views;
 using TaleWorlds.CampaignSystem;
 using TaleWorlds.Engine.GauntletUI;
+using TaleWorlds.InputSystem;
 using TaleWorlds.MountAndBlade;
 using TaleWorlds.ScreenSystem;
 using Xunit;
@@ -23,6 +25,8 @@ namespace Bloodlust.Tests
             PromotionSelectionVM popup = PromotionBattle.Popup();
             GauntletMovieIdentifier movie = ScreenManager.TopScreen.Layers.OfType<GauntletLayer>().SelectMany(l => l.Movies).Single();
             Assert.Empty(PrefabBindings.Unbound(movie.PrefabPath, typeof(PromotionSelectionVM)));
+            XElement row = XDocument.Load(movie.PrefabPath).Descendants("ItemTemplate").Single();
+            Assert.All(new[] { "{Hint}", "@DetailText", "{Visual}" }, b => Assert.Contains(row.Descendants().Attributes(), a => a.Value == b));
             Assert.Equal(0f, battle.Battle.Mission.TimeSpeed);
             Assert.Equal(new[] { tooDear, affordable }, popup.Candidates.Select(c => c.Agent));
             Assert.Equal(new[] { "12", "4" }, popup.Candidates.Select(c => c.RenownCostText));
@@ -45,8 +49,10 @@ namespace Bloodlust.Tests
             Assert.False(tooDear.IsHero);
         }
 
-        [Fact]
-        public void PromotionPopup_CancelClosesIt_WithNothingPromoted()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void PromotionPopup_CancelOrEscapeClosesIt_WithNothingPromoted(bool escape)
         {
             var battle = PromotionBattle.Start(renown: 10);
             Agent soldier = battle.Soldier(kills: 1);
@@ -54,7 +60,17 @@ namespace Bloodlust.Tests
 
             PromotionSelectionVM popup = PromotionBattle.Popup();
             popup.Candidates.Single().ExecuteToggle();
-            popup.ExecuteCancel();
+            if (escape)
+            {
+                Input.SetKeyDown(InputKey.Escape, true);
+                Input.SetKeyDown(InputKey.Escape, false);
+                battle.Battle.Mission.Tick(0.01f);
+                Input.EndFrame();
+            }
+            else
+            {
+                popup.ExecuteCancel();
+            }
 
             Assert.Null(PromotionBattle.Popup());
             Assert.Equal(1f, battle.Battle.Mission.TimeSpeed);
