@@ -122,8 +122,8 @@ namespace Bloodlust.Launcher
         private void BuildWorld()
         {
             var culture = new CultureObject("culture_1") { Name = new TextObject("Culture") };
-            culture.LordTemplates = new MBList<CharacterObject> { Template(culture, "lord", Occupation.Lord, false), Template(culture, "lord", Occupation.Lord, true) };
-            culture.NotableTemplates = new MBList<CharacterObject> { Template(culture, "wanderer", Occupation.Wanderer, false), Template(culture, "wanderer", Occupation.Wanderer, true) };
+            culture.LordTemplates = new MBList<CharacterObject> { Template(culture, Occupation.Lord, false), Template(culture, Occupation.Lord, true) };
+            culture.NotableTemplates = new MBList<CharacterObject> { Template(culture, Occupation.Wanderer, false), Template(culture, Occupation.Wanderer, true) };
             var clan = new Clan("player_faction", new TextObject("Player Clan")) { Tier = 1, Culture = culture };
             var hero = new Hero("main_hero", new TextObject("Player")) { Clan = clan, Gold = 1000, Culture = culture };
             clan.Leader = hero;
@@ -139,7 +139,7 @@ namespace Bloodlust.Launcher
             Town = new Town(settlement);
         }
 
-        private static CharacterObject Template(CultureObject culture, string occupation, Occupation value, bool female) =>
-            new CharacterObject(occupation + "_template_" + (female ? "f" : "m")) { Name = new TextObject(occupation), Occupation = value, IsFemale = female, Culture = culture };
+        private static CharacterObject Template(CultureObject culture, Occupation occupation, bool female) =>
+            new CharacterObject(occupation + "_template_" + (female ? "f" : "m")) { Name = new TextObject(occupation.ToString()), Occupation = occupation, IsFemale = female, Culture = culture };
     }
 }

@@ -13,18 +13,9 @@ namespace TaleWorlds.CampaignSystem.AgentOrigins
         public SimpleAgentOrigin(BasicCharacterObject character, int rank = -1, Banner banner = null, UniqueTroopDescriptor uniqueNo = default)
         {
             Troop = character;
-            Rank = rank;
-            Banner = banner;
-            UniqueSeed = uniqueNo;
         }
 
         public BasicCharacterObject Troop { get; private set; }
-
-        public int Rank { get; private set; }
-
-        public Banner Banner { get; private set; }
-
-        public UniqueTroopDescriptor UniqueSeed { get; private set; }
 
         public bool IsKilled { get; private set; }
 
@@ -47,23 +38,11 @@ namespace TaleWorlds.CampaignSystem.AgentOrigins
         {
             Party = partyBase;
             Troop = character;
-            Rank = rank;
-            UniqueSeed = uniqueNo;
-            AlwaysWounded = alwaysWounded;
-            NoWounded = noWounded;
         }
 
         public PartyBase Party { get; private set; }
 
         public CharacterObject Troop { get; private set; }
-
-        public int Rank { get; private set; }
-
-        public UniqueTroopDescriptor UniqueSeed { get; private set; }
-
-        public bool AlwaysWounded { get; private set; }
-
-        public bool NoWounded { get; private set; }
 
         public bool IsKilled { get; private set; }
 
@@ -85,17 +64,11 @@ namespace TaleWorlds.CampaignSystem.AgentOrigins
         {
             Party = party;
             Troop = troop;
-            Rank = rank;
-            UniqueSeed = descriptor;
         }
 
         public PartyBase Party { get; private set; }
 
         public CharacterObject Troop { get; private set; }
-
-        public int Rank { get; private set; }
-
-        public UniqueTroopDescriptor UniqueSeed { get; private set; }
 
         public bool IsKilled { get; private set; }
 

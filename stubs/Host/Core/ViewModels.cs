@@ -25,12 +25,15 @@ namespace TaleWorlds.Core.ViewModelCollection.Information
         [DataSourceProperty]
         public TextObject HintText { get; set; }
 
-        // Stand-in only: the hint the host shows as a tooltip while the pointer is over the bound widget.
-        public static TextObject ShownHint { get; private set; }
+        // The host shows the hint as a tooltip while the pointer is over the bound widget; the
+        // stand-in draws nothing.
+        public void ExecuteBeginHint()
+        {
+        }
 
-        public void ExecuteBeginHint() => ShownHint = HintText;
-
-        public void ExecuteEndHint() => ShownHint = null;
+        public void ExecuteEndHint()
+        {
+        }
     }
 }
 
