@@ -20,6 +20,6 @@ public class HeroName
 
     public override string ToString()
     {
-        return $"{Name}:{IsFemale}:{Age}:{Titles[0]}";
+        return $"{Name}:{IsFemale}:{Age}:{(Titles.Count > 0 ? Titles[0] : "")}";
     }
 }

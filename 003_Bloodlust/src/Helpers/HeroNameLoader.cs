@@ -149,7 +149,7 @@ public class HeroName
     public string Description { get; set; } = "";
     public override string ToString()
     {
-        return $"{Name}:{IsFemale}:{Age}:{Titles[0]}";
+        return $"{Name}:{IsFemale}:{Age}:{(Titles.Count > 0 ? Titles[0] : "")}";
     }
 
     public List<string> Titles { get; set; } = [];
