@@ -10,15 +10,15 @@ namespace BloodLust.helpers
         // 升级物品修饰符
         public static ItemModifier LevelUp(ItemModifier itemModifier)
         {
-            // An existing modifier is changed in place, not copied. Anything already holding this
-            // instance sees the new id and properties.
+            // A modifier that is not already a Bloodlust one is replaced by a new instance; an
+            // existing Bloodlust modifier is changed in place.
             if (itemModifier == null || !itemModifier.StringId.Contains("Bloodlust") || itemModifier.Damage <= 0)
             {
                 // The tick suffix gives each call a distinct id unless two calls fall in the same
                 // tick.
                 string ticks = DateTime.UtcNow.Ticks.ToString();
 
-                if (itemModifier == null)
+                if (itemModifier == null || !itemModifier.StringId.Contains("Bloodlust"))
                 {
                     itemModifier = new ItemModifier();
                 }

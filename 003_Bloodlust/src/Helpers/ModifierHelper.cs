@@ -19,13 +19,14 @@ namespace BloodLust.helpers
         public static ItemModifier LevelUp(ItemModifier itemModifier)
         {
             // An existing modifier is kept as is only when its id contains "Bloodlust" and it has
-            // positive damage. Otherwise it is given a new id. A non-null modifier is changed in
-            // place, not copied.
+            // positive damage. Otherwise it is given a new id. A modifier that is not already a
+            // Bloodlust one is replaced by a new instance, so others sharing it stay unchanged.
             if (!(itemModifier?.StringId?.Contains("Bloodlust") == true && itemModifier.Damage > 0))
             {
                 // The UTC tick count is what makes each generated id different.
                 string uniqueId = DateTime.UtcNow.Ticks.ToString();
-                itemModifier ??= new ItemModifier();
+                if (itemModifier?.StringId?.Contains("Bloodlust") != true)
+                    itemModifier = new ItemModifier();
                 itemModifier.StringId = "Bloodlust" + uniqueId;
                 // Every mod modifier is marked Legendary and keeps a price multiplier of 1.0.
                 SetItemModifierProperties(itemModifier, ConfigTextConstants.ModifierInfo.ToString(), ItemQuality.Legendary, 1.0f);
