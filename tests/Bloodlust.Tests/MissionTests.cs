@@ -74,6 +74,19 @@ namespace Bloodlust.Tests
         }
 
         [Fact]
+        public void Shoot_SquarePatternFiresSixteenShotsApartAlongTheAim()
+        {
+            var battle = Battle.Start();
+            var archer = Archer(battle, kills: 1600);
+            Helper.ArrowPattern.SelectedIndex = 0;
+
+            battle.Mission.ShootMissile(archer, EquipmentIndex.WeaponItemBeginSlot, Vec3.Zero, new Vec3(0, 80), Mat3.Identity, true);
+
+            var extra = battle.Mission.MissilesList.Skip(1).Select(m => (System.Math.Round(m.Velocity.x, 1), System.Math.Round(m.Velocity.z, 1))).ToList();
+            Assert.Equal((16, 16), (extra.Count, extra.Distinct().Count()));
+        }
+
+        [Fact]
         public void Shoot_SoldiersGetExtraMissilesFromTheirTroopsDeaths()
         {
             var battle = Battle.Start();

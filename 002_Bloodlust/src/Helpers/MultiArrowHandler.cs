@@ -113,9 +113,10 @@ namespace Bloodlust.Helpers
                 case 5:
                     GenerateRandomSpreadPattern(shooterAgent, missile, ammo, position, orientation, extraInfo, hasRigidBody, missileSpeed, speed, totalShots, baseDirection, u, v, halfGrid, spreadInRadians, ref shotsFired);
                     break;
-                // Any other pattern value, including 0 and negatives, falls back to the square.
+                // Any other pattern value, including 0 and negatives, falls back to the square. Its
+                // half width is grid / 2, so the (2 * half + 1)-square grid holds every shot.
                 default:
-                    GenerateSquarePattern(shooterAgent, missile, ammo, position, orientation, extraInfo, hasRigidBody, missileSpeed, speed, totalShots, baseDirection, halfGrid, spreadInRadians, ref shotsFired);
+                    GenerateSquarePattern(shooterAgent, missile, ammo, position, orientation, extraInfo, hasRigidBody, missileSpeed, speed, totalShots, baseDirection, Math.Max(1, grid / 2), spreadInRadians, ref shotsFired);
                     break;
             }
         }
@@ -190,16 +191,17 @@ namespace Bloodlust.Helpers
         private static void GenerateSquarePattern(Agent shooterAgent, Mission.Missile missile, MissionWeapon ammoWeapon, Vec3 position, Mat3 orientation, MissileExtraInfo weaponInfo, bool hasRigidBody, float missileSpeed, float speed, int totalShots, Vec3 baseDirection, int halfGrid, float spreadIncrement, ref int shotsFired)
         {
             float spreadInRadians = spreadIncrement;
+            Vec3 u = GetOrthogonalVector(baseDirection);
+            Vec3 v = Vec3.CrossProduct(baseDirection, u);
             // Both loops stop once totalShots is reached. For example, 7 shots with halfGrid 1
             // fill 7 of the 9 cells.
             for (int x = -halfGrid; x <= halfGrid && shotsFired < totalShots; x++)
             {
                 for (int y = -halfGrid; y <= halfGrid && shotsFired < totalShots; y++)
                 {
-                    var direction = baseDirection;
-                    // Each cell step turns the direction by 1.5 degrees, about Z first and then Y.
-                    direction.RotateAboutZ(spreadInRadians * x);
-                    direction.RotateAboutY(spreadInRadians * y);
+                    // Each cell step turns the direction by about 1.5 degrees along the two axes
+                    // perpendicular to it.
+                    var direction = (baseDirection + (u * (spreadInRadians * x)) + (v * (spreadInRadians * y))).NormalizedCopy();
                     FireMissile(shooterAgent, missile, ammoWeapon, weaponInfo, position, direction, orientation, hasRigidBody, missileSpeed, speed, ref shotsFired);
                 }
             }
