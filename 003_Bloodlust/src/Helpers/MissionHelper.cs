@@ -287,7 +287,7 @@ namespace BloodLust.helpers
         /// <returns>The arrow kill count as an integer.</returns>
         public static int GetArrowKillForHero(this Hero hero)
         {
-            return Helper.GetValue(BloodLustData, hero.StringId).ArrowKillAmount;
+            return Helper.GetValue(BloodLustData, hero.StringId)?.ArrowKillAmount ?? 0;
         }
 
         /// <summary>
@@ -297,7 +297,7 @@ namespace BloodLust.helpers
         /// <returns>The bolt kill count as an integer.</returns>
         public static int GetBoltKillForHero(this Hero hero)
         {
-            return Helper.GetValue(BloodLustData, hero.StringId).BoltKillAmount;
+            return Helper.GetValue(BloodLustData, hero.StringId)?.BoltKillAmount ?? 0;
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace BloodLust.helpers
         /// <returns>The throwing kill count as an integer.</returns>
         public static int GetThrowingKillForHero(this Hero hero)
         {
-            return Helper.GetValue(BloodLustData, hero.StringId).ThrowingKillAmount;
+            return Helper.GetValue(BloodLustData, hero.StringId)?.ThrowingKillAmount ?? 0;
         }
 
         /// <summary>
@@ -317,7 +317,7 @@ namespace BloodLust.helpers
         /// <returns>The mounted kill count as an integer.</returns>
         public static int GetMountKillForHero(this Hero hero)
         {
-            return Helper.GetValue(BloodLustData, hero.StringId).MountKillAmount;
+            return Helper.GetValue(BloodLustData, hero.StringId)?.MountKillAmount ?? 0;
         }
 
         /// <summary>
@@ -790,6 +790,8 @@ namespace BloodLust.helpers
             BloodLustEnemySolider = new Dictionary<string, BloodLustStruct>();
             // 味方兵の撃破数を格納する辞書を初期化
             BloodLustMainHeroSolider = new Dictionary<string, BloodLustStruct>();
+            // 上一局的洗点记录也一并清空
+            RespeccedHeroIds = new List<string>();
         }
     }
 }
