@@ -164,7 +164,7 @@ namespace Bloodlust.Helpers
                     GenerateSquarePattern(
                         shooterAgent, baseMissile, ammoWeapon, position, orientation,
                         extraInfo, hasRigidBody, missileSpeed, speed,
-                        totalShots, baseDir, halfGrid, spreadIncrement,
+                        totalShots, baseDir, Math.Max(1, (int)Math.Ceiling(Math.Sqrt(totalShots)) / 2), spreadIncrement,
                         ref shotsFired);
                     break;
             }
@@ -236,6 +236,8 @@ namespace Bloodlust.Helpers
         {
             // The step size between neighbouring shots
             float step = spreadIncrement;
+            Vec3 u = GetOrthogonalVector(baseDirection);
+            Vec3 v = Vec3.CrossProduct(baseDirection, u);
 
             // Walks the (2 * halfGrid + 1)-square grid row by row and stops at totalShots; with a
             // 3x3 grid and 5 shots, the first row and two cells of the second fire.
@@ -244,11 +246,8 @@ namespace Bloodlust.Helpers
                 for (int j = -halfGrid; j <= halfGrid && shotsFired < totalShots; j++)
                 {
                     // Start from the base direction and apply yaw/pitch offsets.
-                    Vec3 direction = baseDirection;
-                    // Offsets are rotations about the Z and Y axes, not about the u/v basis the
-                    // other patterns use.
-                    direction.RotateAboutZ(step * i);
-                    direction.RotateAboutY(step * j);
+                    // Offsets lie in the u/v tangent plane, as in the other patterns.
+                    Vec3 direction = (baseDirection + u * (step * i) + v * (step * j)).NormalizedCopy();
                     FireMissile(shooterAgent, missile, ammoWeapon, weaponInfo, position, direction, orientation,
                                 hasRigidBody, missileSpeed, speed, ref shotsFired);
                 }
