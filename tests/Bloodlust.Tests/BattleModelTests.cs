@@ -87,6 +87,18 @@ namespace Bloodlust.Tests
         }
 
         [Fact]
+        public void DamageModel_ClearsThePlayersOwnFall()
+        {
+            var battle = Battle.Start();
+            (Soldiers.SoliderCombatEnable, Soldiers.AvoidFallDamage) = (true, true);
+            var player = battle.SpawnMainHero();
+
+            var blow = battle.Mission.HitAgent(player, player, MissionWeapon.Invalid, new AttackCollisionData { InflictedDamage = 30, IsFallDamage = true });
+
+            Assert.Equal(0, blow.InflictedDamage);
+        }
+
+        [Fact]
         public void DamageModel_ClanMembersTakeNoFriendlyHitsInTownFights()
         {
             var battle = Battle.Start(MissionMode.StartUp, new TownCenterMissionController());

@@ -138,9 +138,22 @@ namespace BloodLust.models
 
             try
             {
-                // Only hits between two distinct human agents that both have teams are adjusted.
-                // Anything else keeps the previous model's damage and also skips the horse-charge
-                // cap.
+                // 摔落伤害设为0
+                // A fall has no other attacker, so this rule comes before the check below.
+                if (BloodSoliderSettings.Instance.SoliderCombatEnable
+                    && BloodSoliderSettings.Instance.AvoidFallDamage
+                    && victim.IsPlayer())
+                {
+                    // Only fall damage to the player is cleared. Other hits on the player keep
+                    // their damage.
+                    if (collisionData.IsFallDamage)
+                    {
+                        damage = 0;
+                    }
+                }
+
+                // The other hits are adjusted only between two distinct human agents that both
+                // have teams. Anything else keeps its damage and also skips the horse-charge cap.
                 if (attacker == null || victim == null || !attacker.IsHuman || !victim.IsHuman
                     || attacker == victim || attacker.Team == null || victim.Team == null)
                 {
@@ -154,19 +167,6 @@ namespace BloodLust.models
                     && attacker.Team.IsFriendOf(victim.Team))
                 {
                     damage = 0;
-                }
-
-                // 摔落伤害设为0
-                if (BloodSoliderSettings.Instance.SoliderCombatEnable
-                    && BloodSoliderSettings.Instance.AvoidFallDamage
-                    && victim.IsPlayer())
-                {
-                    // Only fall damage to the player is cleared. Other hits on the player keep
-                    // their damage.
-                    if (collisionData.IsFallDamage)
-                    {
-                        damage = 0;
-                    }
                 }
 
                 // The cap runs after the zeroing above and only ever lowers damage, so a cleared

@@ -111,7 +111,16 @@ namespace BloodLust.models
             // that moment, which may already be zeroed or capped.
             try
             {
-                // All three rules need two distinct human agents that both have a team.
+                // The player is spared from a fall when the master switch and this option are on,
+                // whoever the attacker is.
+                if (agentVictim != null && mcm.BloodSoliderSettings.Instance.SoliderCombatEnable && mcm.BloodSoliderSettings.Instance.AvoidFallDamage)
+                {
+                    if (helpers.Helper.IsPlayer(agentVictim) && collisionData.IsFallDamage)
+                    {
+                        damageAmount = 0;
+                    }
+                }
+                // The other two rules need two distinct human agents that both have a team.
                 // Self-inflicted hits, where attacker and victim are the same agent, are never
                 // changed here.
                 if (agentAttacker != null && agentVictim != null && agentAttacker.IsHuman && agentVictim.IsHuman && agentAttacker != agentVictim 
@@ -122,15 +131,6 @@ namespace BloodLust.models
                     if (mcm.BloodSoliderSettings.Instance.SoliderCombatEnable && mcm.BloodSoliderSettings.Instance.CloseFriendDamage)
                     {
                         if (agentAttacker.Team.IsFriendOf(agentVictim.Team))
-                        {
-                            damageAmount = 0;
-                        }
-                    }
-                    if (mcm.BloodSoliderSettings.Instance.SoliderCombatEnable && mcm.BloodSoliderSettings.Instance.AvoidFallDamage)
-                    {
-                        // Because this sits inside the guard above, the player is spared from a
-                        // fall only when the hit also has a different human attacker with a team.
-                        if (helpers.Helper.IsPlayer(agentVictim) && collisionData.IsFallDamage)
                         {
                             damageAmount = 0;
                         }
