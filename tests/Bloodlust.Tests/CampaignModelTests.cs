@@ -22,8 +22,8 @@ using Xunit;
 
 namespace Bloodlust.Tests
 {
-    // Issue 3 (models registered by SubModule.AddModel) and issue 10 (each model job asked through
-    // Campaign.Current.Models as the host asks it). Expected numbers are worked out by hand from
+    // The models registered by SubModule.AddModel, each model job asked through
+    // Campaign.Current.Models as the host asks it. Expected numbers are worked out by hand from
     // the mod's code and the stand-in default models' formulas (noted beside each).
     public class CampaignModelTests
     {
@@ -64,7 +64,7 @@ namespace Bloodlust.Tests
             CampaignEventDispatcher.Instance.OnPrisonerDonatedToSettlement(MobileParty.MainParty, prisoners, launcher.Town.Settlement);
         }
 
-        // ---- Issue 3: SubModule.AddModel ----
+        // ---- SubModule.AddModel ----
 
         [Fact]
         public void AddModel_EachSlotAnswersWithTheModsModelWrappingTheHostDefault()

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Bloodlust.Tests
 {
-    // The feedback form (issue 8): the settings button opens it on the next tick, the player fills
+    // The feedback form: the settings button opens it on the next tick, the player fills
     // it in through the prefab's bindings, and FeedbackClient sends it to the stand-in server.
     public class FeedbackTests
     {

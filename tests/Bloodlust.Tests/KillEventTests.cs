@@ -73,7 +73,7 @@ namespace Bloodlust.Tests
             Assert.Equal((attributes, 0f, 0f), (Hero.MainHero.HeroDeveloper.UnspentAttributePoints, Clan.PlayerClan.Influence, Clan.PlayerClan.Renown));
         }
 
-        // Issue 9, item 2: the message is about the mount, so it is given the mount.
+        // The message is about the mount, so it is given the mount.
         [Fact]
         public void KillEvents_MountKillShowsTheMountHealthMessage()
         {
@@ -169,7 +169,7 @@ namespace Bloodlust.Tests
             Assert.Equal(23, MissionGameModels.Current.AgentStatCalculateModel.GetEffectiveSkill(soldier, DefaultSkills.OneHanded));
         }
 
-        // Issue 9, item 4: the armour offered on the soldier settings page is applied.
+        // The armour offered on the soldier settings page is applied.
         [Fact]
         public void SoldierEvents_DeathsAddArmourToTheTroopsNextSoldiers()
         {
