@@ -77,14 +77,14 @@ namespace BloodLust.Events.CustomEvents
 
             Hero hero = Helper.GetHero(agentHero);
 
-            int num = MissionHelper.GetKillCountForHero(hero);
+            int killCount = MissionHelper.GetKillCountForHero(hero);
             // Fires on every Nth kill. With IncreaseHealthLimitNeedKill = 5, the limit grows at
             // kills 5, 10, 15 and so on. A setting of 0 throws DivideByZeroException.
-            if (num % Settings.IncreaseHealthLimitNeedKill == 0)
+            if (killCount % Settings.IncreaseHealthLimitNeedKill == 0)
             {
                 // Raises only the cap, not current health. RegenerateHealth fills toward the new
                 // cap.
-                agentHero.HealthLimit += (float)Settings.IncreaseHealthLimitAmount;
+                agentHero.HealthLimit += Settings.IncreaseHealthLimitAmount;
                 if (Settings.EnableHealthIncreaseLog)
                 {
                     Message.HealthLimitMessage(hero, Settings.IncreaseHealthLimitAmount);
@@ -98,10 +98,10 @@ namespace BloodLust.Events.CustomEvents
             {
                 Hero hero = Helper.GetHero(agentHero);
 
-                int num = MissionHelper.GetMountKillForHero(hero);
+                int mountKillCount = MissionHelper.GetMountKillForHero(hero);
                 // Fires on every Nth mount kill and needs a nonzero MountHealthLimitNeedKill. The
                 // message is sent before the limit rises by 1.
-                if (num % Settings.MountHealthLimitNeedKill == 0)
+                if (mountKillCount % Settings.MountHealthLimitNeedKill == 0)
                 {
                     if (Settings.EnableMountIncreaseLog)
                     {
@@ -121,14 +121,14 @@ namespace BloodLust.Events.CustomEvents
             }
 
             Hero hero = Helper.GetHero(agentHero);
-            int num = hero.IsFemale ? Settings.DecreaseAgeFemale : Settings.DecreaseAgeMale;
-            int num2 = hero.IsFemale ? Settings.MinAgeFemale : Settings.MinAgeMale;
+            int decreaseDays = hero.IsFemale ? Settings.DecreaseAgeFemale : Settings.DecreaseAgeMale;
+            int minAge = hero.IsFemale ? Settings.MinAgeFemale : Settings.MinAgeMale;
             // Applies only while the hero stays above the minimum age after the shift. With min
             // age 18 and a decrease worth one year, a hero of 19 or younger is left unchanged.
-            if ((float)hero.Age > (float)num2 + CampaignTime.Days((float)num).ToYears)
+            if (hero.Age > minAge + CampaignTime.Days(decreaseDays).ToYears)
             {
                 // A later birthday makes the hero younger by that many days.
-                hero.SetBirthDay(hero.BirthDay + CampaignTime.Days((float)num));
+                hero.SetBirthDay(hero.BirthDay + CampaignTime.Days(decreaseDays));
                 if (Settings.EnableAgeDecreaseLog)
                 {
                     Message.YoungerMessage(hero);
@@ -157,7 +157,7 @@ namespace BloodLust.Events.CustomEvents
                 // Heals a percentage of the health limit. With limit 100 and RegenerateHealth 5,
                 // the heal is +5, capped at the limit. It shares EnableHealthIncrease with the
                 // limit increase.
-                float heroHealth = (float)agentHero.Health + ((float)agentHero.HealthLimit * (float)Settings.RegenerateHealth * 0.01f);
+                float heroHealth = agentHero.Health + (agentHero.HealthLimit * Settings.RegenerateHealth * 0.01f);
                 agentHero.Health = heroHealth >= agentHero.HealthLimit ? agentHero.HealthLimit : heroHealth;
             }
         }
@@ -168,7 +168,7 @@ namespace BloodLust.Events.CustomEvents
             {
                 // Same percentage rule on the mount, using MountHealthRegenerate. Its only gate is
                 // the mount-kill test.
-                float mountHealth = (float)agentHero.MountAgent.Health + ((float)agentHero.MountAgent.HealthLimit * Settings.MountHealthRegenerate * 0.01f);
+                float mountHealth = agentHero.MountAgent.Health + (agentHero.MountAgent.HealthLimit * Settings.MountHealthRegenerate * 0.01f);
                 agentHero.MountAgent.Health = mountHealth >= agentHero.MountAgent.HealthLimit ? agentHero.MountAgent.HealthLimit : mountHealth;
             }
         }
@@ -178,10 +178,10 @@ namespace BloodLust.Events.CustomEvents
             if (Settings.EnableAttributeIncrease)
             {
                 Hero hero = Helper.GetHero(agentHero);
-                int num = MissionHelper.GetKillCountForHero(hero);
+                int killCount = MissionHelper.GetKillCountForHero(hero);
                 // Every Nth kill grants AttributeIncreaseAmount points. AttributeIncreaseNeedKill
                 // must be nonzero.
-                if (num % Settings.AttributeIncreaseNeedKill == 0)
+                if (killCount % Settings.AttributeIncreaseNeedKill == 0)
                 {
                     hero.HeroDeveloper.UnspentAttributePoints += Settings.AttributeIncreaseAmount;
                     if (Settings.EnableAttributeIncreaseLog)
@@ -198,9 +198,9 @@ namespace BloodLust.Events.CustomEvents
             if (Settings.EnableAttributeIncrease)
             {
                 Hero hero = Helper.GetHero(agentHero);
-                int num = MissionHelper.GetKillCountForHero(hero);
+                int killCount = MissionHelper.GetKillCountForHero(hero);
                 // FocusIncreaseNeedKill must be nonzero. Grants exactly one point per interval.
-                if (num % Settings.FocusIncreaseNeedKill == 0)
+                if (killCount % Settings.FocusIncreaseNeedKill == 0)
                 {
                     hero.HeroDeveloper.UnspentFocusPoints++;
                     if (Settings.EnableAttributeIncreaseLog)
@@ -217,7 +217,7 @@ namespace BloodLust.Events.CustomEvents
             {
                 Hero hero = Helper.GetHero(agentHero);
                 // Adds to the clan total, so every hero of the clan raises the same value.
-                hero.Clan.Influence += (float)Settings.InfluenceIncrease;
+                hero.Clan.Influence += Settings.InfluenceIncrease;
                 if (Settings.EnableInfluenceIncreaseLog)
                 {
                     Message.InfluenceMessage(hero);
@@ -231,7 +231,7 @@ namespace BloodLust.Events.CustomEvents
             if (Settings.EnableInfluenceIncrease)
             {
                 Hero hero = Helper.GetHero(agentHero);
-                hero.Clan.Renown += (float)Settings.RenownIncrease;
+                hero.Clan.Renown += Settings.RenownIncrease;
                 if (Settings.EnableInfluenceIncreaseLog)
                 {
                     Message.RenownMessage(hero);
@@ -321,8 +321,8 @@ namespace BloodLust.Events.CustomEvents
             {
                 // Heal is a percentage of damage dealt. With 40 damage and AttackHeal 10, the heal
                 // is +4, capped at the health limit.
-                float num = ((float)blow.InflictedDamage * (float)Settings.AttackHeal) * 0.01f;
-                affectorAgent.Health = Math.Min(affectorAgent.HealthLimit, affectorAgent.Health + num);
+                float healAmount = ((float)blow.InflictedDamage * (float)Settings.AttackHeal) * 0.01f;
+                affectorAgent.Health = Math.Min(affectorAgent.HealthLimit, affectorAgent.Health + healAmount);
             }
         }
     }
