@@ -212,12 +212,12 @@ namespace BloodLust.helpers
         /// </summary>
         public static bool GetValue(this Dictionary<string, bool> dictionary, string key)
         {
-            bool flag = false;
+            bool value = false;
             if (key == null)
-                return flag;
+                return value;
 
-            dictionary.TryGetValue(key, out flag);
-            return flag;
+            dictionary.TryGetValue(key, out value);
+            return value;
         }
 
         /// <summary>

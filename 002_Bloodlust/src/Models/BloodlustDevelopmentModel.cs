@@ -213,8 +213,8 @@ public class BloodlustDevelopmentModel : CharacterDevelopmentModel
         var skillValue = hero.GetSkillValue(skill);
         for (var i = 0; i < MaxSkillLevels - skillValue; i++)
         {
-            var num = skillValue + i;
-            if (num < MaxSkillLevels - 1 && skillXp >= GetXpRequiredForSkillLevel(num + 1))
+            var level = skillValue + i;
+            if (level < MaxSkillLevels - 1 && skillXp >= GetXpRequiredForSkillLevel(level + 1))
             {
                 result++;
             }
@@ -234,8 +234,7 @@ public class BloodlustDevelopmentModel : CharacterDevelopmentModel
     public override int GetXpAmountForSkillLevelChange(Hero hero, SkillObject skill, int skillLevelChange)
     {
         var level = hero.GetSkillValue(skill);
-        var num = GetXpRequiredForSkillLevel(level + skillLevelChange + 1);
-        return num - GetXpRequiredForSkillLevel(level + 1);
+        return GetXpRequiredForSkillLevel(level + skillLevelChange + 1) - GetXpRequiredForSkillLevel(level + 1);
     }
 
     public override void GetTraitLevelForTraitXp(Hero hero, TraitObject trait, int xpValue, out int traitLevel,
@@ -243,9 +242,9 @@ public class BloodlustDevelopmentModel : CharacterDevelopmentModel
     {
         // Traits whose range reaches ±2 allow ±6000 XP, those reaching ±1 allow ±2500, and all
         // others allow 0. The bands are then cut at ±1000 and ±4000.
-        var num = trait.MinValue < -1 ? -6000 : trait.MinValue == -1 ? -2500 : 0;
-        var num2 = trait.MaxValue > 1 ? 6000 : trait.MaxValue == 1 ? 2500 : 0;
-        clampedTraitXp = Mathf.Clamp(xpValue, num, num2);
+        var minXp = trait.MinValue < -1 ? -6000 : trait.MinValue == -1 ? -2500 : 0;
+        var maxXp = trait.MaxValue > 1 ? 6000 : trait.MaxValue == 1 ? 2500 : 0;
+        clampedTraitXp = Mathf.Clamp(xpValue, minXp, maxXp);
         if (clampedTraitXp <= -4000)
         {
             traitLevel = -2;
@@ -295,11 +294,11 @@ public class BloodlustDevelopmentModel : CharacterDevelopmentModel
         int focusValue, SkillObject skill, bool includeDescriptions = false)
     {
         var result = new ExplainedNumber(0f, includeDescriptions);
-        var num = skill.Attributes.Aggregate(0f,
+        var attributeSum = skill.Attributes.Aggregate(0f,
             (current, characterAttribute) =>
                 current + characterAttributes.GetPropertyValue(characterAttribute));
-        var f = num / skill.Attributes.Length;
-        result.Add(Math.Max(0f, (f - 1f) * 10f), _attributeEffectText);
+        var averageAttribute = attributeSum / skill.Attributes.Length;
+        result.Add(Math.Max(0f, (averageAttribute - 1f) * 10f), _attributeEffectText);
         result.Add(focusValue * 30f, _skillFocusText);
         result.LimitMin(0f);
         return result;
@@ -349,24 +348,24 @@ public class BloodlustDevelopmentModel : CharacterDevelopmentModel
         }
 
         SkillObject result = null;
-        var num = float.MinValue;
-        foreach (var all in Skills.All)
+        var bestScore = float.MinValue;
+        foreach (var skill in Skills.All)
         {
-            if (!hero.HeroDeveloper.CanAddFocusToSkill(all))
+            if (!hero.HeroDeveloper.CanAddFocusToSkill(skill))
             {
                 continue;
             }
 
-            var focus = hero.HeroDeveloper.GetFocus(all);
-            var f = CalculateLearningLimit(hero.CharacterAttributes, focus, all).ResultNumber;
-            var num2 = hero.GetSkillValue(all) - f;
-            if (!(num2 > num))
+            var focus = hero.HeroDeveloper.GetFocus(skill);
+            var learningLimit = CalculateLearningLimit(hero.CharacterAttributes, focus, skill).ResultNumber;
+            var score = hero.GetSkillValue(skill) - learningLimit;
+            if (!(score > bestScore))
             {
                 continue;
             }
 
-            num = num2;
-            result = all;
+            bestScore = score;
+            result = skill;
         }
 
         return result;
@@ -384,58 +383,58 @@ public class BloodlustDevelopmentModel : CharacterDevelopmentModel
         }
 
         CharacterAttribute result = null;
-        var num = float.MinValue;
-        foreach (var current in Attributes.All)
+        var bestScore = float.MinValue;
+        foreach (var attribute in Attributes.All)
         {
-            var attributeValue = hero.GetAttributeValue(current);
+            var attributeValue = hero.GetAttributeValue(attribute);
             if (attributeValue >= MaxAttribute)
             {
                 continue;
             }
 
-            float num2;
+            float score;
             if (attributeValue == 0)
             {
-                num2 = float.MaxValue;
+                score = float.MaxValue;
             }
             else
             {
-                var num3 = 0f;
-                var list = Skills.All.Where(s => s.Attributes.Contains(current)).ToList();
-                foreach (var current2 in list)
+                var skillScoreSum = 0f;
+                var attributeSkills = Skills.All.Where(s => s.Attributes.Contains(attribute)).ToList();
+                foreach (var skill in attributeSkills)
                 {
-                    var f = CalculateLearningLimit(hero.CharacterAttributes,
-                        hero.HeroDeveloper.GetFocus(current2), current2).ResultNumber;
-                    num3 += MathF.Max(0f, 75 + hero.GetSkillValue(current2) - f);
+                    var learningLimit = CalculateLearningLimit(hero.CharacterAttributes,
+                        hero.HeroDeveloper.GetFocus(skill), skill).ResultNumber;
+                    skillScoreSum += MathF.Max(0f, 75 + hero.GetSkillValue(skill) - learningLimit);
                 }
 
                 // With no matching skills this is 0 / 0, which gives NaN. NaN fails the comparison
                 // below, so that attribute is skipped.
-                var num4 = num3 / list.Count;
-                var num5 = 1;
-                foreach (var current3 in Attributes.All)
+                var averageSkillScore = skillScoreSum / attributeSkills.Count;
+                var highestOtherAttribute = 1;
+                foreach (var otherAttribute in Attributes.All)
                 {
-                    if (current3 != current)
+                    if (otherAttribute != attribute)
                     {
-                        var attributeValue2 = hero.GetAttributeValue(current3);
-                        if (num5 < attributeValue2)
+                        var otherAttributeValue = hero.GetAttributeValue(otherAttribute);
+                        if (highestOtherAttribute < otherAttributeValue)
                         {
-                            num5 = attributeValue2;
+                            highestOtherAttribute = otherAttributeValue;
                         }
                     }
                 }
 
-                var f2 = MathF.Sqrt(num5 / (float)attributeValue);
-                num2 = num4 * f2;
+                var scale = MathF.Sqrt(highestOtherAttribute / (float)attributeValue);
+                score = averageSkillScore * scale;
             }
 
-            if (!(num2 > num))
+            if (!(score > bestScore))
             {
                 continue;
             }
 
-            num = num2;
-            result = current;
+            bestScore = score;
+            result = attribute;
         }
 
         return result;

@@ -32,18 +32,18 @@ public class BloodlustPartyHealingModel(PartyHealingModel previousModel) : Party
 
         // A female hero qualifies when ApplyFemale is on or ApplyMale is off. A male hero
         // qualifies when ApplyMale is on or ApplyFemale is off.
-        var flag = Helper.IsEnemy(character.HeroObject);
-        var num = character.IsFemale == BloodLustSettings.Instance.EnemyHeroDeadApplyFemale;
-        var flag2 = character.IsFemale == !BloodLustSettings.Instance.EnemyHeroDeadApplyMale;
-        if (flag && BloodLustSettings.Instance.EnemyHeroDeadNeedKill != 0 && (num || flag2))
+        var isEnemy = Helper.IsEnemy(character.HeroObject);
+        var matchesFemaleSetting = character.IsFemale == BloodLustSettings.Instance.EnemyHeroDeadApplyFemale;
+        var matchesMaleSetting = character.IsFemale == !BloodLustSettings.Instance.EnemyHeroDeadApplyMale;
+        if (isEnemy && BloodLustSettings.Instance.EnemyHeroDeadNeedKill != 0 && (matchesFemaleSetting || matchesMaleSetting))
         {
             // Uses the main hero's kills, whoever the wounded hero's captor is.
             var killCountForHero = MissionHelper.GetKillCountForHero(Hero.MainHero);
             // Integer division runs first, so only whole blocks count. With 250 kills and NeedKill
             // 100 the reduction is 2%, capped at HeroDeadRateLimit percent.
-            var num2 = killCountForHero / BloodLustSettings.Instance.EnemyHeroDeadNeedKill * 0.01f;
-            var num3 = BloodLustSettings.Instance.HeroDeadRateLimit / 100f;
-            result = Math.Max(0f, 1f - Math.Min(num3, num2)) * result;
+            var killRate = killCountForHero / BloodLustSettings.Instance.EnemyHeroDeadNeedKill * 0.01f;
+            var limitRate = BloodLustSettings.Instance.HeroDeadRateLimit / 100f;
+            result = Math.Max(0f, 1f - Math.Min(limitRate, killRate)) * result;
         }
 
         return result;

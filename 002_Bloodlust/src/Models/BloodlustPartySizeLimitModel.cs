@@ -130,22 +130,22 @@ namespace BloodLust.models
                 var stacks = partyTemplate.Stacks[i];
                 int minValue = stacks.MinValue;
                 int maxValue = stacks.MaxValue;
-                int num;
+                int troopCount;
 
                 if (initialPartySizeRatio <= 0.0)
                 {
-                    num = minValue;
+                    troopCount = minValue;
                 }
                 else if (initialPartySizeRatio <= 1.0)
                 {
-                    num = MBRandom.RoundRandomized(minValue + (maxValue - minValue) * initialPartySizeRatio);
+                    troopCount = MBRandom.RoundRandomized(minValue + (maxValue - minValue) * initialPartySizeRatio);
                 }
                 else
                 {
                     // A ratio above 1 is reported, but the count is still clamped to the stack's
                     // maximum.
                     Debug.FailedAssert("initialPartySizeRatio should not be above 1", "C:\\BuildAgent\\work\\mb3\\Source\\Bannerlord\\TaleWorlds.CampaignSystem\\GameComponents\\DefaultPartySizeLimitModel.cs", "FindAppropriateInitialRosterForMobileParty", 538);
-                    num = maxValue;
+                    troopCount = maxValue;
                 }
 
                 // 村网络 Perk 加成
@@ -159,14 +159,14 @@ namespace BloodLust.models
                     {
                         // This is applied after the ratio, so it can exceed the stack maximum. For
                         // example, 10 troops with a SecondaryBonus of 0.2 become 12.
-                        num = MathF.Round(num * (1f + villageNetworkPerk.SecondaryBonus));
+                        troopCount = MathF.Round(troopCount * (1f + villageNetworkPerk.SecondaryBonus));
                     }
                 }
 
                 // Empty stacks and stacks without a character add nothing.
-                if (num > 0 && stacks.Character != null)
+                if (troopCount > 0 && stacks.Character != null)
                 {
-                    troopRoster.AddToCounts(stacks.Character, num, false);
+                    troopRoster.AddToCounts(stacks.Character, troopCount, false);
                 }
             }
 

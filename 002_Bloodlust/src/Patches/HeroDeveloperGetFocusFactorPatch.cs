@@ -50,8 +50,8 @@ internal static class HeroDeveloperGetFocusFactorPatch
             return;
         }
 
-        int num = MathF.Round(Campaign.Current.Models.CharacterDevelopmentModel.CalculateLearningLimit(hero.CharacterAttributes, __instance.GetFocus(skill), skill, false).ResultNumber);
-        if (originalSkillValue >= num)
+        int learningLimit = MathF.Round(Campaign.Current.Models.CharacterDevelopmentModel.CalculateLearningLimit(hero.CharacterAttributes, __instance.GetFocus(skill), skill, false).ResultNumber);
+        if (originalSkillValue >= learningLimit)
         {
             return;
         }
