@@ -116,7 +116,7 @@ namespace Bloodlust.Helpers
                 // Any other pattern value, including 0 and negatives, falls back to the square. Its
                 // half width is grid / 2, so the (2 * half + 1)-square grid holds every shot.
                 default:
-                    GenerateSquarePattern(shooterAgent, missile, ammo, position, orientation, extraInfo, hasRigidBody, missileSpeed, speed, totalShots, baseDirection, Math.Max(1, grid / 2), spreadInRadians, ref shotsFired);
+                    GenerateSquarePattern(shooterAgent, missile, ammo, position, orientation, extraInfo, hasRigidBody, missileSpeed, speed, totalShots, baseDirection, u, v, Math.Max(1, grid / 2), spreadInRadians, ref shotsFired);
                     break;
             }
         }
@@ -188,11 +188,9 @@ namespace Bloodlust.Helpers
             }
         }
 
-        private static void GenerateSquarePattern(Agent shooterAgent, Mission.Missile missile, MissionWeapon ammoWeapon, Vec3 position, Mat3 orientation, MissileExtraInfo weaponInfo, bool hasRigidBody, float missileSpeed, float speed, int totalShots, Vec3 baseDirection, int halfGrid, float spreadIncrement, ref int shotsFired)
+        private static void GenerateSquarePattern(Agent shooterAgent, Mission.Missile missile, MissionWeapon ammoWeapon, Vec3 position, Mat3 orientation, MissileExtraInfo weaponInfo, bool hasRigidBody, float missileSpeed, float speed, int totalShots, Vec3 baseDirection, Vec3 u, Vec3 v, int halfGrid, float spreadIncrement, ref int shotsFired)
         {
             float spreadInRadians = spreadIncrement;
-            Vec3 u = GetOrthogonalVector(baseDirection);
-            Vec3 v = Vec3.CrossProduct(baseDirection, u);
             // Both loops stop once totalShots is reached. For example, 7 shots with halfGrid 1
             // fill 7 of the 9 cells.
             for (int x = -halfGrid; x <= halfGrid && shotsFired < totalShots; x++)
