@@ -78,6 +78,20 @@ namespace Bloodlust.Tests
             Assert.False(soldier.IsHero);
         }
 
+        // Arena kills make no candidate, so nothing is offered and no renown is taken.
+        [Fact]
+        public void PromotionPopup_ArenaFightOpensNothing()
+        {
+            var battle = PromotionBattle.Start(renown: 10);
+            battle.Battle.Mission.CombatType = Mission.MissionCombatType.ArenaCombat;
+            battle.Soldier(kills: 1);
+
+            battle.Win();
+
+            Assert.Null(PromotionBattle.Popup());
+            Assert.Equal(10f, Clan.PlayerClan.Renown);
+        }
+
         [Fact]
         public void PromotionPopup_LostBattleOpensNothing()
         {

@@ -43,7 +43,7 @@ namespace BloodLust.behaviors
                 return;
             }
 
-            if (Mission.Current.CombatType == Mission.MissionCombatType.NoTroopChange)
+            if (Mission.Current.CombatType == Mission.MissionCombatType.ArenaCombat)
             {
                 return;
             }

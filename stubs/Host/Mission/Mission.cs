@@ -16,8 +16,7 @@ namespace TaleWorlds.MountAndBlade
         {
             Combat,
             ArenaCombat,
-            NoCombat,
-            NoTroopChange
+            NoCombat
         }
 
         public partial class Missile
