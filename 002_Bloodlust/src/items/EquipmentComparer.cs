@@ -68,17 +68,14 @@ namespace BloodLust.items
                     return BetterRangeWeapon(heroEquipment, newEquipment);
                 // Shields and banners have no damage stats to weigh, so the items' overall
                 // Effectiveness is compared.
-                case WeaponClass.Shield:
+                case WeaponClass.SmallShield:
+                case WeaponClass.LargeShield:
                     return newEquipment.Item.Effectiveness > heroEquipment.Item.Effectiveness;
                 case WeaponClass.Banner:
                     return newEquipment.Item.Effectiveness > heroEquipment.Item.Effectiveness;
-                // These classes fall through to false, so an equipped item of one of them is never
+                // An undefined class falls through to false, so such an equipped item is never
                 // reported as beaten.
                 case WeaponClass.Undefined:
-                    break;
-                case WeaponClass.SmallShield:
-                    break;
-                case WeaponClass.LargeShield:
                     break;
                 default:
                     break;

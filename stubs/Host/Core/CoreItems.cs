@@ -56,8 +56,7 @@ namespace TaleWorlds.Core
         Musket,
         SmallShield,
         LargeShield,
-        Banner,
-        Shield
+        Banner
     }
 
     [Flags]
@@ -106,7 +105,7 @@ namespace TaleWorlds.Core
         public bool IsMeleeWeapon => (WeaponFlags & WeaponFlags.MeleeWeapon) != 0;
         public bool IsRangedWeapon => (WeaponFlags & WeaponFlags.RangedWeapon) != 0;
         public bool IsConsumable => (WeaponFlags & WeaponFlags.Consumable) != 0;
-        public bool IsShield => WeaponClass == WeaponClass.SmallShield || WeaponClass == WeaponClass.LargeShield || WeaponClass == WeaponClass.Shield;
+        public bool IsShield => WeaponClass == WeaponClass.SmallShield || WeaponClass == WeaponClass.LargeShield;
     }
 
     public partial class ItemComponent
