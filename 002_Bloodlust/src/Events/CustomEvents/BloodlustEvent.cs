@@ -100,15 +100,15 @@ namespace BloodLust.Events.CustomEvents
 
                 int mountKillCount = MissionHelper.GetMountKillForHero(hero);
                 // Fires on every Nth mount kill and needs a nonzero MountHealthLimitNeedKill. The
-                // message is sent before the limit rises by 1.
+                // limit rises by 1 before the message shows it.
                 if (mountKillCount % Settings.MountHealthLimitNeedKill == 0)
                 {
+                    agentHero.MountAgent.HealthLimit++;
+
                     if (Settings.EnableMountIncreaseLog)
                     {
                         Message.MountHealthLimitMessage(agentHero.MountAgent);
                     }
-
-                    agentHero.MountAgent.HealthLimit++;
                 }
             }
         }
@@ -164,10 +164,10 @@ namespace BloodLust.Events.CustomEvents
 
         public static void RegenerateMountHealth(Agent agentHero, Agent affectedCharacter, KillingBlow killingBlow)
         {
-            if (Helper.KillByMount(agentHero, killingBlow))
+            if (Settings.EnableMountIncrease && Helper.KillByMount(agentHero, killingBlow))
             {
-                // Same percentage rule on the mount, using MountHealthRegenerate. Its only gate is
-                // the mount-kill test.
+                // Same percentage rule on the mount, using MountHealthRegenerate, behind the Mount
+                // group's switch.
                 float mountHealth = agentHero.MountAgent.Health + (agentHero.MountAgent.HealthLimit * Settings.MountHealthRegenerate * 0.01f);
                 agentHero.MountAgent.Health = mountHealth >= agentHero.MountAgent.HealthLimit ? agentHero.MountAgent.HealthLimit : mountHealth;
             }

@@ -92,8 +92,8 @@ namespace BloodLust.Events.CustomEvents
             var mountKillCount = MissionHelper.GetMountKillForHero(hero);
             if (mountKillCount % Settings.MountHealthLimitNeedKill == 0)
             {
-                if (Settings.EnableMountIncreaseLog) Message.MountHealthLimitMessage(agentHero);
                 agentHero.MountAgent.HealthLimit += 1;
+                if (Settings.EnableMountIncreaseLog) Message.MountHealthLimitMessage(agentHero);
             }
         }
 
@@ -142,11 +142,11 @@ namespace BloodLust.Events.CustomEvents
         }
 
         /// <summary>
-        /// Only the mounted-kill check gates this handler.
+        /// Gated by the Mount group's switch, EnableMountIncrease, and the mounted-kill check.
         /// </summary>
         public static void RegenerateMountHealth(Agent agentHero, Agent affectedCharacter, KillingBlow killingBlow)
         {
-            if (!Helper.KillByMount(agentHero, killingBlow)) return;
+            if (!Settings.EnableMountIncrease || !Helper.KillByMount(agentHero, killingBlow)) return;
             var increase = agentHero.MountAgent.Health + (agentHero.MountAgent.HealthLimit * Settings.MountHealthRegenerate * 0.01f);
             agentHero.MountAgent.Health = increase >= agentHero.MountAgent.HealthLimit ? agentHero.MountAgent.HealthLimit : increase;
         }
