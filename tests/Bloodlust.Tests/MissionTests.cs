@@ -73,17 +73,21 @@ namespace Bloodlust.Tests
             Assert.Equal(4, battle.Mission.MissilesList.Count);
         }
 
-        [Fact]
-        public void Shoot_SquarePatternFiresSixteenShotsApartAlongTheAim()
+        // The square's 16 shots fill its grid; the star goes once round, so its last shot does not
+        // fly along the first one's path.
+        [Theory]
+        [InlineData(0, 1600, 16)]
+        [InlineData(3, 300, 3)]
+        public void Shoot_SquareAndStarPatternsFireEveryShotApartAlongTheAim(int pattern, int kills, int shots)
         {
             var battle = Battle.Start();
-            var archer = Archer(battle, kills: 1600);
-            Helper.ArrowPattern.SelectedIndex = 0;
+            var archer = Archer(battle, kills);
+            Helper.ArrowPattern.SelectedIndex = pattern;
 
             battle.Mission.ShootMissile(archer, EquipmentIndex.WeaponItemBeginSlot, Vec3.Zero, new Vec3(0, 80), Mat3.Identity, true);
 
             var extra = battle.Mission.MissilesList.Skip(1).Select(m => (System.Math.Round(m.Velocity.x, 1), System.Math.Round(m.Velocity.z, 1))).ToList();
-            Assert.Equal((16, 16), (extra.Count, extra.Distinct().Count()));
+            Assert.Equal((shots, shots), (extra.Count, extra.Distinct().Count()));
         }
 
         [Fact]

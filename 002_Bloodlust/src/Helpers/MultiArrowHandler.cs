@@ -257,8 +257,8 @@ namespace Bloodlust.Helpers
 
             for (int i = 0; i < totalShots; i++)
             {
-                // Max avoids dividing by zero when only one shot is fired.
-                float t = (float)i / Math.Max(1, totalShots - 1);
+                // Once round, as the filled circle: the last shot stops short of shot 0's angle.
+                float t = (float)i / totalShots;
                 float theta = t * MathF.TwoPI;
 
                 int segment = (int)(theta / angleStep);

@@ -320,7 +320,7 @@ namespace Bloodlust.Helpers
             for (int i = 0; i < totalShots; i++)
             {
                 // Angular progression
-                float angle = (float)i / (totalShots - 1) * MathF.PI * 2;
+                float angle = (float)i / totalShots * MathF.PI * 2;
 
                 // Determine whether this shot is on the “inner” spike
                 int idx = (int)(angle / pointStep);
