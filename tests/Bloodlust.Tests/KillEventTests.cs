@@ -61,19 +61,21 @@ namespace Bloodlust.Tests
         {
             var battle = Battle.Start();
             SetRewards(false);
-            var agent = battle.SpawnMainHero();
+            var agent = battle.SpawnMainHero(Battle.Gear(Battle.Horse()));
             agent.Health = 50;
+            agent.MountAgent.Health = 50;
             float limit = agent.HealthLimit;
             float age = Hero.MainHero.Age;
             int attributes = Hero.MainHero.HeroDeveloper.UnspentAttributePoints;
 
-            battle.Kill(battle.SpawnTroop(battle.Enemy), agent);
+            battle.Kill(battle.SpawnTroop(battle.Enemy), agent, WeaponClass.Undefined);
 
             Assert.Equal((limit, 50f, age, 1000), (agent.HealthLimit, agent.Health, Hero.MainHero.Age, Hero.MainHero.Gold));
+            Assert.Equal((100f, 50f), (agent.MountAgent.HealthLimit, agent.MountAgent.Health));
             Assert.Equal((attributes, 0f, 0f), (Hero.MainHero.HeroDeveloper.UnspentAttributePoints, Clan.PlayerClan.Influence, Clan.PlayerClan.Renown));
         }
 
-        // The message is about the mount, so it is given the mount.
+        // The message is about the mount, so it is given the mount, and shows the raised limit.
         [Fact]
         public void KillEvents_MountKillShowsTheMountHealthMessage()
         {
@@ -87,7 +89,7 @@ namespace Bloodlust.Tests
 
             battle.Kill(battle.SpawnTroop(battle.Enemy), agent, WeaponClass.Undefined);
 
-            Assert.Contains(InformationManager.Messages, m => m.Information.StartsWith("Player's mount health limit has increased"));
+            Assert.Contains(InformationManager.Messages, m => m.Information == "Player's mount health limit has increased by 1, now it is 101");
             Assert.Equal(101f, agent.MountAgent.HealthLimit);
         }
 
@@ -109,20 +111,60 @@ namespace Bloodlust.Tests
         public void KillEvents_HeroTakesBetterArmourFromTheVictim()
         {
             var battle = Battle.Start();
-            SetRewards(false);
-            Settings.EnableEquipment = true;
-            Settings.EquipmentProbability = 100;
-            Settings.OnlyAddItem = false;
-            Settings.EquipmentExclude = "";
-            var helmet = new ItemObject("helmet") { ArmorComponent = new ArmorComponent { HeadArmor = 30 } };
-            var victimGear = new Equipment(false);
-            victimGear[EquipmentIndex.Head] = new EquipmentElement(helmet);
+            var victimGear = HelmetToLoot(out var helmet, probability: 100);
             var agent = battle.SpawnMainHero();
 
             battle.Kill(battle.SpawnTroop(battle.Enemy, equipment: victimGear), agent);
 
             Assert.Same(helmet, Hero.MainHero.BattleEquipment[EquipmentIndex.Head].Item);
             Assert.Same(helmet, agent.SpawnEquipment[EquipmentIndex.Head].Item);
+        }
+
+        // A 0 % chance never loots, however many kills.
+        [Fact]
+        public void KillEvents_ZeroEquipmentChanceNeverTakesGear()
+        {
+            var battle = Battle.Start();
+            var victimGear = HelmetToLoot(out _, probability: 0);
+            var agent = battle.SpawnMainHero();
+
+            for (int i = 0; i < 1000; i++)
+            {
+                battle.Kill(battle.SpawnTroop(battle.Enemy, equipment: victimGear), agent);
+            }
+
+            Assert.Null(Hero.MainHero.BattleEquipment[EquipmentIndex.Head].Item);
+        }
+
+        // Shields have no damage stats, so the item's Effectiveness decides.
+        [Fact]
+        public void KillEvents_HeroTakesAMoreEffectiveShieldFromTheVictim()
+        {
+            var battle = Battle.Start();
+            HelmetToLoot(out _, probability: 100);
+            var worn = Battle.Item(WeaponClass.SmallShield, WeaponFlags.None);
+            var better = Battle.Item(WeaponClass.SmallShield, WeaponFlags.None);
+            (worn.Effectiveness, better.Effectiveness) = (50, 80);
+            Hero.MainHero.BattleEquipment[EquipmentIndex.WeaponItemBeginSlot] = new EquipmentElement(worn);
+            var agent = battle.SpawnMainHero(Battle.Gear(worn));
+
+            battle.Kill(battle.SpawnTroop(battle.Enemy, equipment: Battle.Gear(better)), agent);
+
+            Assert.Same(better, Hero.MainHero.BattleEquipment[EquipmentIndex.WeaponItemBeginSlot].Item);
+        }
+
+        // Gear is looted at the chance given; the victim's gear holds a helmet of head armour 30.
+        private static Equipment HelmetToLoot(out ItemObject helmet, int probability)
+        {
+            SetRewards(false);
+            Settings.EnableEquipment = true;
+            Settings.EquipmentProbability = probability;
+            Settings.OnlyAddItem = false;
+            Settings.EquipmentExclude = "";
+            helmet = new ItemObject("helmet") { ArmorComponent = new ArmorComponent { HeadArmor = 30 } };
+            var victimGear = new Equipment(false);
+            victimGear[EquipmentIndex.Head] = new EquipmentElement(helmet);
+            return victimGear;
         }
 
         [Fact]

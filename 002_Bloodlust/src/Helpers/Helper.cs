@@ -432,10 +432,10 @@ namespace BloodLust.helpers
           
           private static readonly Random Random = new Random();
           /// <summary>
-          /// Next(0, 100) yields 0 to 99, so a rate of 30 succeeds on 31 of 100 rolls, a rate of 0
-          /// still succeeds on 1 in 100, and 99 or more always succeeds.
+          /// Next(0, 100) yields 0 to 99, so a rate of 30 succeeds on 30 of 100 rolls, a rate of 0
+          /// never succeeds, and 100 or more always succeeds.
           /// </summary>
-          public static bool IsRandom(int rate) => rate >= Random.Next(0, 100) ? true : false;
+          public static bool IsRandom(int rate) => rate > Random.Next(0, 100) ? true : false;
           
           public static MCM.Common.Dropdown<string> GetApplicableHeroes(int index = 1)
           {

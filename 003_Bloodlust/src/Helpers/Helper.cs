@@ -462,11 +462,11 @@ namespace BloodLust.helpers
 
         public static bool IsRandom(int rate)
         {
-            // Next(0, 100) yields 0 to 99 and the comparison is inclusive. A rate of 30 passes for
-            // n from 0 to 30, which is 31 in 100. A rate of 0 still passes 1 time in 100, and a
-            // rate of 99 or more always passes.
+            // Next(0, 100) yields 0 to 99 and the comparison is strict. A rate of 30 passes for
+            // n from 0 to 29, which is 30 in 100. A rate of 0 never passes, and a rate of 100 or
+            // more always passes.
             var n = Random.Next(0, 100);
-            return rate >= n;
+            return rate > n;
         }
 
         /// <summary>
