@@ -58,6 +58,7 @@ namespace BloodLust.views
                 _layer = new GauntletLayer("BloodlustPromotionSelection", ViewOrderPriority + 100, false);
                 _movie = _layer.LoadMovie("BloodlustPromotionSelection", _viewModel);
                 _layer.Input.RegisterHotKeyCategory(HotKeyManager.GetCategory("GenericCampaignPanelsGameKeyCategory"));
+                _layer.Input.RegisterHotKeyCategory(HotKeyManager.GetCategory("GenericPanelGameKeyCategory"));
                 // Claims all input for the layer so the battle gets no keys or mouse while
                 // choosing.
                 _layer.InputRestrictions.SetInputRestrictions(

@@ -51,8 +51,9 @@ namespace BloodLust.views
                 // The +100 priority draws the popup above the mission's own view layers.
                 _layer = new GauntletLayer("BloodlustPromotionSelection", ViewOrderPriority + 100, false);
                 _movie = _layer.LoadMovie("BloodlustPromotionSelection", _viewModel);
-                // This category supplies the "Exit" hotkey that OnMissionTick checks.
+                // The generic panel category supplies the "Exit" hotkey that OnMissionTick checks.
                 _layer.Input.RegisterHotKeyCategory(HotKeyManager.GetCategory("GenericCampaignPanelsGameKeyCategory"));
+                _layer.Input.RegisterHotKeyCategory(HotKeyManager.GetCategory("GenericPanelGameKeyCategory"));
                 _layer.InputRestrictions.SetInputRestrictions();
                 _layer.IsFocusLayer = true;
                 screen.AddLayer(_layer);

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using TaleWorlds.GauntletUI;
+using TaleWorlds.GauntletUI.BaseTypes;
 using TaleWorlds.GauntletUI.PrefabSystem;
 using TaleWorlds.InputSystem;
 using TaleWorlds.Library;
@@ -117,14 +118,13 @@ namespace TaleWorlds.InputSystem
 
     public static partial class HotKeyManager
     {
-        // The host's own categories, registered at its start, each with Exit on Escape.
-        private static readonly Dictionary<string, GameKeyContext> _categories =
-            new[] { "GenericPanelGameKeyCategory", "GenericCampaignPanelsGameKeyCategory" }.ToDictionary(id => id, id =>
-            {
-                var category = new GameKeyContext();
-                category.RegisteredHotKeys.Add(new HotKey("Exit", InputKey.Escape));
-                return category;
-            });
+        // The host's own categories, registered at its start: Exit on Escape is a generic panel
+        // key; the campaign panels category holds none of the keys the mod asks for.
+        private static readonly Dictionary<string, GameKeyContext> _categories = new Dictionary<string, GameKeyContext>
+        {
+            ["GenericPanelGameKeyCategory"] = new GameKeyContext { RegisteredHotKeys = { new HotKey("Exit", InputKey.Escape) } },
+            ["GenericCampaignPanelsGameKeyCategory"] = new GameKeyContext()
+        };
 
         public static GameKeyContext GetCategory(string categoryId) =>
             categoryId != null && _categories.TryGetValue(categoryId, out var category) ? category : null;
@@ -324,17 +324,6 @@ namespace TaleWorlds.GauntletUI
     {
     }
 
-    // A piece of the drawn interface.
-    public partial class Widget
-    {
-        public Widget(UIContext context)
-        {
-            Context = context;
-        }
-
-        public UIContext Context { get; }
-    }
-
     // What the interface knows of each widget type.
     public partial class WidgetInfo
     {
@@ -369,6 +358,20 @@ namespace TaleWorlds.GauntletUI
             }
             _widgetInfos = infos;
         }
+    }
+}
+
+namespace TaleWorlds.GauntletUI.BaseTypes
+{
+    // A piece of the drawn interface.
+    public partial class Widget
+    {
+        public Widget(UIContext context)
+        {
+            Context = context;
+        }
+
+        public UIContext Context { get; }
     }
 }
 
