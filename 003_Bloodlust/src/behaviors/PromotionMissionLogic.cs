@@ -392,8 +392,8 @@ namespace BloodLust.behaviors
                 }
 
                 Clan playerClan = Clan.PlayerClan;
-                // Picker index 0 gives a Wanderer, and any other index gives a Lord.
-                Occupation occupation = BloodLust.helpers.Helper.PromotionHeroOccupations.SelectedIndex == 0 ? Occupation.Wanderer : Occupation.Lord;
+                // Picker index 0 gives a Lord, and any other index gives a Wanderer.
+                Occupation occupation = BloodLust.helpers.Helper.PromotionHeroOccupations.SelectedIndex == 0 ? Occupation.Lord : Occupation.Wanderer;
                 BloodLust.helpers.PromotionHelper.PromoteFriendlySolider(comprehensiveScore * 2, agent, playerClan, false, occupation);
                 // The player is charged the same floored cost that was checked above.
                 BloodLust.helpers.RenownDeductionHelper.DeductRenown(playerClan, renownCost, true);
