@@ -111,7 +111,8 @@ namespace Bloodlust.Tests
         public void KillEvents_HeroTakesBetterArmourFromTheVictim()
         {
             var battle = Battle.Start();
-            var victimGear = HelmetToLoot(out var helmet, probability: 100);
+            LootAt(100);
+            var victimGear = HelmetGear(out var helmet);
             var agent = battle.SpawnMainHero();
 
             battle.Kill(battle.SpawnTroop(battle.Enemy, equipment: victimGear), agent);
@@ -125,7 +126,8 @@ namespace Bloodlust.Tests
         public void KillEvents_ZeroEquipmentChanceNeverTakesGear()
         {
             var battle = Battle.Start();
-            var victimGear = HelmetToLoot(out _, probability: 0);
+            LootAt(0);
+            var victimGear = HelmetGear(out _);
             var agent = battle.SpawnMainHero();
 
             for (int i = 0; i < 1000; i++)
@@ -141,7 +143,7 @@ namespace Bloodlust.Tests
         public void KillEvents_HeroTakesAMoreEffectiveShieldFromTheVictim()
         {
             var battle = Battle.Start();
-            HelmetToLoot(out _, probability: 100);
+            LootAt(100);
             var worn = Battle.Item(WeaponClass.SmallShield, WeaponFlags.None);
             var better = Battle.Item(WeaponClass.SmallShield, WeaponFlags.None);
             (worn.Effectiveness, better.Effectiveness) = (50, 80);
@@ -153,14 +155,19 @@ namespace Bloodlust.Tests
             Assert.Same(better, Hero.MainHero.BattleEquipment[EquipmentIndex.WeaponItemBeginSlot].Item);
         }
 
-        // Gear is looted at the chance given; the victim's gear holds a helmet of head armour 30.
-        private static Equipment HelmetToLoot(out ItemObject helmet, int probability)
+        // Better gear is worn at the chance given, and none is excluded.
+        private static void LootAt(int probability)
         {
             SetRewards(false);
             Settings.EnableEquipment = true;
             Settings.EquipmentProbability = probability;
             Settings.OnlyAddItem = false;
             Settings.EquipmentExclude = "";
+        }
+
+        // A victim's gear that holds a helmet of head armour 30.
+        private static Equipment HelmetGear(out ItemObject helmet)
+        {
             helmet = new ItemObject("helmet") { ArmorComponent = new ArmorComponent { HeadArmor = 30 } };
             var victimGear = new Equipment(false);
             victimGear[EquipmentIndex.Head] = new EquipmentElement(helmet);
