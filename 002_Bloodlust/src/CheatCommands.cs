@@ -111,9 +111,8 @@ namespace BloodLust
 
             if (strings.Count == 0)
             {
-                // This empty-argument call is the same as the one in set_hero_kill, with zero in
-                // every slot.
-                MissionHelper.SetKillCount(Hero.MainHero, 0, 0, 0, 0, 0);
+                // Only the horse kill count is brought to zero; the other counts stay.
+                MissionHelper.AddKillCount(Hero.MainHero, 0, 0, 0, 0, -MissionHelper.GetMountKillForHero(Hero.MainHero));
                 return "Player's horse kill count set to 0.";
             }
 
@@ -161,7 +160,7 @@ namespace BloodLust
                 return "Hero's horse kill count must be between 0 and 100,000,000.";
             }
 
-            MissionHelper.SetKillCount(targetHero, 0, 0, 0, 0, killCount);
+            MissionHelper.AddKillCount(targetHero, 0, 0, 0, 0, killCount - MissionHelper.GetMountKillForHero(targetHero));
             return $"{targetHero.Name}'s horse kill count has been set to {killCount}.";
         }
 

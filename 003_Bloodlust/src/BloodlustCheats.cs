@@ -114,7 +114,7 @@ namespace BloodLust
 
             if (strings.Count == 0)
             {
-                MissionHelper.SetKillCount(Hero.MainHero, 0, 0, 0, 0, 0);
+                MissionHelper.AddKillCount(Hero.MainHero, 0, 0, 0, 0, -MissionHelper.GetMountKillForHero(Hero.MainHero));
                 return "Player's horse kill count set to 0.";
             }
 
@@ -170,8 +170,8 @@ namespace BloodLust
 
             if (killCount < 0 || killCount > 100000000) return $"Hero's horse kill count must be between 0 and 100,000,000.";
 
-            // 强行写入并重置Struct字段。
-            MissionHelper.SetKillCount(targetHero, 0, 0, 0, 0, killCount);
+            // Only the horse kill count changes; the other counts stay.
+            MissionHelper.AddKillCount(targetHero, 0, 0, 0, 0, killCount - MissionHelper.GetMountKillForHero(targetHero));
 
             return $"{targetHero.Name}'s horse kill count has been set to {killCount}.";
         }

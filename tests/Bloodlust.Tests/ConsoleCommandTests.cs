@@ -22,17 +22,19 @@ namespace Bloodlust.Tests
         [InlineData("bloodlust.set_hero_kill 250", "main_hero", 250, 0)]
         [InlineData("bloodlust.set_hero_kill Rival Lord | 30", "rival", 30, 0)]
         [InlineData("bloodlust.set_hero_kill Rival Lord", "rival", 0, 0)]
-        [InlineData("bloodlust.set_horse_kill rival | 12", "rival", 0, 12)]
-        [InlineData("bloodlust.set_horse_kill 7", "main_hero", 0, 7)]
+        [InlineData("bloodlust.set_horse_kill rival | 12", "rival", 5, 12)]
+        [InlineData("bloodlust.set_horse_kill 7", "main_hero", 4, 7)]
+        [InlineData("bloodlust.set_horse_kill", "main_hero", 4, 0)]
         public void SetKill_SetsTheKillOrHorseKillCountOfTheNamedHeroOrThePlayer(string line, string heroId, int kills, int horseKills)
         {
             var launcher = ModuleLauncher.StartCampaign(cheats: true);
             new Hero("rival", new TextObject("Rival Lord"));
             CommonBehavior.BloodLustData["rival"] = new BloodLustStruct(5, mountKillAmount: 5);
+            CommonBehavior.BloodLustData["main_hero"] = new BloodLustStruct(4, mountKillAmount: 4);
 
             string answer = launcher.RunCommand(line);
 
-            Assert.EndsWith("has been set to " + (kills + horseKills) + ".", answer);
+            Assert.EndsWith(" set to " + (line.Contains("horse") ? horseKills : kills) + ".", answer);
             Assert.Equal(kills, Record(heroId).KillAmount);
             Assert.Equal(horseKills, Record(heroId).MountKillAmount);
         }

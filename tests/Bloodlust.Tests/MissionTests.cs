@@ -175,6 +175,9 @@ namespace Bloodlust.Tests
 
             battle.Mission.Tick(0.01f);
             var clones = battle.Player.ActiveAgents.Where(a => a != companion).ToList();
+            battle.Mission.EndBattle();
+            battle.Mission.Tick(1.5f);
+            Assert.Equal(clones, battle.Player.ActiveAgents.Where(a => a != companion));
             battle.Kill(companion, battle.SpawnTroop(battle.Enemy));
 
             Assert.Equal(2, clones.Count);

@@ -18,7 +18,7 @@ namespace BloodLust.MissionLogics
     /// <summary>
     /// Mission behaviour that spawns copies of heroes on hotkey (player) or once a second (other
     /// heroes). It tracks them so they vanish with their original and can credit kills to it. All
-    /// state is cleared when the battle or mission ends.
+    /// state is cleared when the mission ends.
     /// </summary>
     public class CloneMissionLogic : MissionLogic
     {
@@ -155,9 +155,8 @@ namespace BloodLust.MissionLogics
 
         public override void OnBattleEnded()
         {
-            // Both end paths reset, and ResetState only clears collections, so running it twice is
-            // harmless.
-            ResetState();
+            // The mission can keep ticking after the battle, so the clone counts are kept until
+            // OnEndMission resets them; a reset here would spawn a fresh set of clones.
             base.OnBattleEnded();
         }
         protected override void OnEndMission()

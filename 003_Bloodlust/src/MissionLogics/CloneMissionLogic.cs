@@ -31,7 +31,7 @@ namespace BloodLust.MissionLogics
         private readonly Dictionary<string, CharacterObject> _soldierClonePrototypes = new Dictionary<string, CharacterObject>();
         /// <summary>
         /// Static, so it outlives a single logic instance. It is cleared in ResetState when the
-        /// battle or mission ends.
+        /// mission ends.
         /// </summary>
         public static readonly List<Agent> SummonedHeroes = new List<Agent>();
         private readonly string _defaultFormationName = FormationTypes.Square;
@@ -124,9 +124,8 @@ namespace BloodLust.MissionLogics
 
         public override void OnBattleEnded()
         {
-            // ResetState only clears collections, so running it both here and at mission end is
-            // harmless.
-            ResetState();
+            // The mission can keep ticking after the battle, so the clone counts are kept until
+            // OnEndMission resets them; a reset here would spawn a fresh set of clones.
             base.OnBattleEnded();
         }
 
